@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Rat.Gra;
-using Rat.Glb;
 
 namespace Mivirel
 {

@@ -7,6 +7,6 @@ namespace Rat {
     public interface IHUD {
         void SetColor(Vector4 color);
         void Update();
-        void AddModelRequest(Rat.Gra.RequestGroup requestGroup);
+        void AddModelRequest(Rat.RequestGroup requestGroup);
     }
 }

@@ -26,6 +26,41 @@ namespace Rat
 	}
 	
 	/// <summary>
+	/// Reads the platform pad once a frame: Scan holds the buttons held this frame, Trig those
+	/// pressed this frame.
+	/// </summary>
+	public class InputGamePad
+	{
+		int port;
+		public InputGamePadState Trig;
+		public InputGamePadState Scan;
+		public float AnalogLeftX;
+		public float AnalogLeftY;
+		public float AnalogRightX;
+		public float AnalogRightY;
+		
+		public void Init(int port)
+		{
+			this.port = port;
+		}
+		
+		public void Update()
+		{
+			GamePadData data = GamePad.GetData(port);
+			Scan = (InputGamePadState)data.Buttons;
+			Trig = (InputGamePadState)data.ButtonsDown;
+			AnalogLeftX = data.AnalogLeftX;
+			AnalogLeftY = data.AnalogLeftY;
+			AnalogRightX = data.AnalogRightX;
+			AnalogRightY = data.AnalogRightY;
+		}
+		
+		public void Term()
+		{
+		}
+	}
+	
+	/// <summary>
 	/// Holds values only. Every field is written from outside this class.
 	/// </summary>
 	public class InputState

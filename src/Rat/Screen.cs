@@ -1,7 +1,6 @@
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 
-using Rat.Gra.Item;
 using Rat.Gra;
 
 

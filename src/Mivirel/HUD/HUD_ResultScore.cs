@@ -7,7 +7,6 @@ using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
 using Rat;
 using Rat.Gra;
-using Rat.Sys;
 
 namespace Mivirel.HUD
 {

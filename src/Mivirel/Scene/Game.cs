@@ -4,7 +4,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Input;
 
-using Rat.Gra.Item;
 using Rat.Gra;
 
 namespace Mivirel.Scene

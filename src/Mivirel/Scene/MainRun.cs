@@ -1,7 +1,6 @@
 using System;
 using Rat;
 using Rat.Snd;
-using Rat.OriginalControl;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
