@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using Xunit;
@@ -169,7 +170,8 @@ namespace Mivirel.Tests
             bool onRoof = false, sparks = false, zoomedOut = false;
             float topSpeed = 0;
             // Obstacles come from a building's own list or from Obstacles.txt for its line.
-            System.Collections.Generic.HashSet<bool> fromLine = new System.Collections.Generic.HashSet<bool>();
+            HashSet<bool> fromLine = new HashSet<bool>();
+            float[] lengths = { 1000, 2000, 3000 };
             for (int i = 0; i < 60; i++)
             {
                 play.Frames(1, "Cross");
@@ -180,6 +182,12 @@ namespace Mivirel.Tests
                     sparks |= run.Effects.Count > 0;
                     zoomedOut |= run.MainCamera.Top - run.MainCamera.Bottom > MainCamera.Height + 100;
                     topSpeed = Math.Max(topSpeed, run.Strider.RunSpeed);
+                    // Each slot's rooftop ends where the one laid before it begins: S 1000, M 2000, L 3000.
+                    for (int b = 1; b < run.Buildings.Count; b++)
+                    {
+                        Building laid = run.Buildings[b];
+                        Assert.Equal(lengths[laid.BuildDefRef.SlotSize], run.Buildings[b - 1].Pos.X - laid.Pos.X, 0.5f);
+                    }
                     foreach (Obstacle o in run.Obstacles) { fromLine.Add(run.GameData.ObstacleDefs.Defs.ContainsValue(o.ObstDefRef)); }
                 }
             }
@@ -196,7 +204,6 @@ namespace Mivirel.Tests
             Assert.Contains("bgm /Application/Data/Sound/luck.mp3", printed);
             Assert.True(run.Strider.Level >= 4);
             Assert.True(run.Strider.Score > 500);
-            Assert.NotEmpty(run.Buildings);
         }
 
         const string Save = "/Documents/SaveData.dat";
