@@ -7,7 +7,7 @@ using System.IO;
 
 namespace Sce.PlayStation.Core.Audio
 {
-    public enum SoundStatus { Stopped, Playing }
+    public enum SoundStatus { Stopped }
     public enum BgmStatus { Stopped, Playing, Paused }
 
     public class Sound : IDisposable

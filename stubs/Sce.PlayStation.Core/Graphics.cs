@@ -58,14 +58,14 @@ namespace Sce.PlayStation.Core.Graphics
 
     public class Texture2D : IDisposable
     {
-        public int Width;
-        public int Height;
+        int width;
+        int height;
         public int LevelCount = 1;
 
         public Texture2D(int width, int height, bool mipmap, PixelFormat format, PixelBufferOption option)
         {
-            Width = width;
-            Height = height;
+            this.width = width;
+            this.height = height;
             if (mipmap)
             {
                 for (int size = Math.Max(width, height); size > 1; size /= 2) { LevelCount++; }
@@ -77,8 +77,8 @@ namespace Sce.PlayStation.Core.Graphics
             if (!File.Exists(fileName)) { throw new FileNotFoundException("texture not found", fileName); }
         }
 
-        public int GetMipmapWidth(int level) { return Math.Max(1, Width >> level); }
-        public int GetMipmapHeight(int level) { return Math.Max(1, Height >> level); }
+        public int GetMipmapWidth(int level) { return Math.Max(1, width >> level); }
+        public int GetMipmapHeight(int level) { return Math.Max(1, height >> level); }
         public void SetPixels(int level, byte[] pixels) {}
         public void Dispose() {}
     }
