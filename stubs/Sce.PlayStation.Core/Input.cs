@@ -27,8 +27,10 @@ namespace Sce.PlayStation.Core.Input
     public static class GamePad
     {
         internal static bool InputEnded = false;
-        static string line = null;
         static int repeat = 0;
+        static GamePadButtons buttons = 0;
+        static bool touching = false;
+        static float x = 0, y = 0;
         static GamePadButtons held = 0;
 
         /// <summary>One frame: reads the next line of standard input.</summary>
@@ -36,40 +38,30 @@ namespace Sce.PlayStation.Core.Input
         {
             if (repeat <= 0)
             {
-                line = Console.In.ReadLine();
-                repeat = 1;
+                string line = Console.In.ReadLine();
                 if (line == null) { InputEnded = true; }
-                else
+                string[] tokens = (line ?? "").Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                int first = (tokens.Length > 0 && int.TryParse(tokens[0], out repeat)) ? 1 : 0;
+                if (first == 0) { repeat = 1; }
+                buttons = 0;
+                touching = false;
+                for (int i = first; i < tokens.Length; i++)
                 {
-                    string[] words = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                    int count;
-                    if (words.Length > 0 && int.TryParse(words[0], out count))
+                    if (tokens[i] == "touch" && i + 2 < tokens.Length)
                     {
-                        repeat = count;
-                        line = string.Join(" ", words, 1, words.Length - 1);
+                        touching = true;
+                        x = float.Parse(tokens[i + 1], System.Globalization.CultureInfo.InvariantCulture);
+                        y = float.Parse(tokens[i + 2], System.Globalization.CultureInfo.InvariantCulture);
+                        i += 2;
+                    }
+                    else
+                    {
+                        buttons |= (GamePadButtons)Enum.Parse(typeof(GamePadButtons), tokens[i]);
                     }
                 }
             }
             repeat--;
 
-            GamePadButtons buttons = 0;
-            bool touching = false;
-            float x = 0, y = 0;
-            string[] tokens = (line ?? "").Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            for (int i = 0; i < tokens.Length; i++)
-            {
-                if (tokens[i] == "touch" && i + 2 < tokens.Length)
-                {
-                    touching = true;
-                    x = float.Parse(tokens[i + 1], System.Globalization.CultureInfo.InvariantCulture);
-                    y = float.Parse(tokens[i + 2], System.Globalization.CultureInfo.InvariantCulture);
-                    i += 2;
-                }
-                else
-                {
-                    buttons |= (GamePadButtons)Enum.Parse(typeof(GamePadButtons), tokens[i]);
-                }
-            }
             Touch.NextFrame(touching, x / 960f - 0.5f, y / 544f - 0.5f);
 
             GamePadData data = new GamePadData();
