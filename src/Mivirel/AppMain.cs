@@ -123,6 +123,7 @@ public           class                     AppMain       {
             }
 
             if (appData.EndApp) {
+                lock (renderSync) { endRender = true; }
                 return;
             }
 

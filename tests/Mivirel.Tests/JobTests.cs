@@ -24,6 +24,16 @@ namespace Mivirel.Tests
             Assert.True(game.WaitForExit(60000));
             Assert.Equal(0, game.ExitCode);
             Assert.StartsWith("bgm /Application/Data/Sound/harunopayapaya.mp3", printed);
+
+            // When the game asks to end, the update loop returns and so does the render loop.
+            new Play();
+            AppData app = (AppData)typeof(AppMain).GetField("appData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            app.EndApp = true;
+            AppMain.UpdateSceneMain();
+            System.Threading.Thread render = new System.Threading.Thread(AppMain.RenderMain);
+            render.IsBackground = true;
+            render.Start();
+            Assert.True(render.Join(5000));
         }
 
         const string Touch = "sound /Application/Data/Sound/cartoon_anime_cute_poke-004_16bit.wav";
