@@ -373,10 +373,10 @@ namespace Mivirel
 		// 衝突用座標を取得
 		public void GetCollisionPos(out Vector3 posA, out Vector3 posB)
 		{
-			// Both points use CollLeft as X, so they span CollBottom to CollHeight above Pos at
-			// one X.
+			// The two points are opposite corners of the box: bottom left and top right, CollWidth
+			// apart.
 			posA = Pos + new Vector3(CollLeft, CollBottom, 0);
-			posB = Pos + new Vector3(CollLeft, CollHeight, 0);
+			posB = Pos + new Vector3(CollLeft + CollWidth, CollHeight, 0);
 		}
 		
 		public static void LoadSounds()

@@ -249,6 +249,12 @@ namespace Mivirel.Tests
             Assert.False(o.CheckObstacleCollision(V(1100f, 10f), V(1100f, 210f)));
             o.ObstDefRef.HitBottom = 150;       // only the halved span (0..100) is sampled
             Assert.False(o.CheckObstacleCollision(V(1020f, 0f), V(1020f, 200f)));
+            // The runner's points span its box's width: a box right of its left edge is hit.
+            Vector3 a, b;
+            NewStrider(0f).GetCollisionPos(out a, out b);
+            o = new Obstacle(new ObstacleDef { HitLeft = 10, HitBottom = 0, HitWidth = 40, HitHeight = 80 });
+            o.Pos = V(500f, 0f);
+            Assert.True(o.CheckObstacleCollision(a, b));
         }
 
         [Fact]
