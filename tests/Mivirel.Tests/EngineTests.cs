@@ -12,12 +12,18 @@ namespace Mivirel.Tests
         [Fact]
         public void MqoFileLoadsIntoOneBufferWithAPartPerMaterialAndMirrorSide()
         {
-            // Two materials; the object is mirrored, so each material gets a part on each side.
+            // Two materials; the object is mirrored, so each material gets a part on each side. A line
+            // face draws nothing, and decimals read the same under a culture with a decimal comma.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            comma.NumberFormat.NumberGroupSeparator = ".";
+            System.Globalization.CultureInfo.CurrentCulture = comma;
             string path = Path.Combine(Path.GetTempPath(), "mivirel_test.mqo");
             File.WriteAllText(path,
                 "Metasequoia Document\nMaterial 2 {\n\"red\" col(1 0 0 1)\n\"blue\" col(0 0 1 1)\n}\n" +
-                "Object \"box\" {\n visible 15\n mirror 1\n vertex 4 {\n 10 0 0\n 20 0 0\n 20 10 0\n 10 10 5\n }\n" +
-                " face 2 {\n  3 V(0 1 2) M(0) UV(0 0 1 0 1 1)\n  3 V(0 2 3) M(1) UV(0 0 1 1 0 1) COL(4278190335 4278190335 4278190335)\n }\n}\nEof\n");
+                "Object \"box\" {\n visible 15\n mirror 1\n vertex 4 {\n 10 0 0\n 20 0 0\n 20 10 0\n 10 10 5.5\n }\n" +
+                " face 3 {\n  3 V(0 1 2) M(0) UV(0 0 1 0 1 1)\n  2 V(1 3) M(0)\n  3 V(0 2 3) M(1) UV(0 0 1 1 0 1) COL(4278190335 4278190335 4278190335)\n }\n}\nEof\n");
             ModelInfo info = new ModelInfo();
             info.SourceType = ModelSourceType.MqoFilePath;
             info.MqoParam = new MqoLoadParam();
@@ -34,11 +40,12 @@ namespace Mivirel.Tests
             entry.SourceType = info.SourceType;
             entry.MqoParam = info.MqoParam;
             entry.Load();
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             File.Delete(path);
             Assert.Equal(4, entry.Model.Part.Count);
             Assert.Equal(12, entry.Model.VCount);
             Assert.Equal(new int[] { 0, 3, 6, 9 }, entry.Model.Part.ConvertAll(p => p.Start).ToArray());
-            Assert.Equal(new Vector3(20, 10, 5), entry.MaxPos);
+            Assert.Equal(new Vector3(20, 10, 5.5f), entry.MaxPos);
             Assert.Equal(new Vector3(-20, 0, 0), entry.MinPos);
         }
 

@@ -415,7 +415,8 @@ namespace Rat.Gra
 						if (!mobj.UsedMaterialIndex.Contains (mat_no)) isTarget = false;
 						if( isTarget ){
 							foreach (Metaseq.Face face in mobj.Faces) {
-								if (face.MaterialIndex != mat_no) {
+								// A line (two vertices) has no triangle to draw.
+								if (face.MaterialIndex != mat_no || face.VCount < 3) {
 									continue;
 								}
 								if (side == 1) {

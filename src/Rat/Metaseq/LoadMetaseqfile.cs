@@ -6,6 +6,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Globalization;
 using Sce.PlayStation.Core;
 
 namespace Rat.Metaseq
@@ -385,11 +386,11 @@ namespace Rat.Metaseq
                     {
                         obj.Vertices[i] = new Vector3();
 
-                        obj.Vertices[i].X = float.Parse(text[index]);
+                        obj.Vertices[i].X = float.Parse(text[index], CultureInfo.InvariantCulture);
                         index += 1;
-                        obj.Vertices[i].Y = float.Parse(text[index]);
+                        obj.Vertices[i].Y = float.Parse(text[index], CultureInfo.InvariantCulture);
                         index += 1;
-                        obj.Vertices[i].Z = float.Parse(text[index]);
+                        obj.Vertices[i].Z = float.Parse(text[index], CultureInfo.InvariantCulture);
                         index += 1;
                     }
                     index += 1; // "}"スキップ
@@ -401,8 +402,9 @@ namespace Rat.Metaseq
                     obj.Faces = new Face[faceCount];
                     index += 1; // 値スキップ
                     index += 1; // "{"スキップ
-                    // Starts at -1 because every face line begins with its vertex count 3 or 4,
-                    // which moves this index to the new face before V, M, UV or COL fill it in.
+                    // Starts at -1 because every face line begins with its vertex count (2 for a
+                    // line, 3, 4 or more), which moves this index to the new face before V, M, UV
+                    // or COL fill it in.
                     int currentFaceIndex = -1;
                     bool faceEnd = false;
                     while (!faceEnd && index < text.Count)
@@ -423,6 +425,12 @@ namespace Rat.Metaseq
                         {
                             ++currentFaceIndex;
                             obj.Faces[currentFaceIndex] = new Face(4);
+                            index += 1;
+                        }
+                        else if (char.IsDigit(text[index][0]) && (text[index - 1] == "{" || text[index - 1] == ")"))
+                        {
+                            ++currentFaceIndex;
+                            obj.Faces[currentFaceIndex] = new Face(int.Parse(text[index]));
                             index += 1;
                         }
                         else if (text[index] == "V")
@@ -466,9 +474,9 @@ namespace Rat.Metaseq
                             index += 1; // "("を飛ばす
                             for (int i = 0; i < obj.Faces[currentFaceIndex].VCount; ++i)
                             {
-                                obj.Faces[currentFaceIndex].UV[i].X = float.Parse(text[index]);
+                                obj.Faces[currentFaceIndex].UV[i].X = float.Parse(text[index], CultureInfo.InvariantCulture);
                                 index += 1;
-                                obj.Faces[currentFaceIndex].UV[i].Y = float.Parse(text[index]);
+                                obj.Faces[currentFaceIndex].UV[i].Y = float.Parse(text[index], CultureInfo.InvariantCulture);
                                 index += 1;
                             }
                             index += 1; // ")"を飛ばす
