@@ -12,11 +12,11 @@ namespace Mivirel
         {
         }
         /// <summary>
-        /// Each call advances the state by a fixed multiply-add, so every new instance yields the
-        /// same sequence.
+        /// Each call advances the state by a fixed multiply-add modulo 0x1000000, so every new
+        /// instance yields the same sequence, each value in 0..1.
         /// </summary>
         public double Get() {
-            valueX = valueX * 16598013 + 12820163;
+            valueX = (valueX * 16598013 + 12820163) % 0x1000000;
             return valueX * (1d / 0x1000000);
         }
     }

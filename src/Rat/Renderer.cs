@@ -53,7 +53,7 @@ namespace Rat
         private RenderRequest renderRequest   = new RenderRequest();
 
         //---- レンダー情報
-        private string    lastTexture = "";
+        private Dictionary<int, string> lastTexture = new Dictionary<int, string>();
      
         private Renderer()
         {
@@ -108,12 +108,13 @@ namespace Rat
         }
         
         /// <summary>
-        /// Framebuffers are not disposed here.
+        /// Framebuffers are disposed before the texture table that holds their color textures.
         /// </summary>
         public void Dispose()
         {
             lock (mainSync)
             {
+                frameBufferManager.Dispose();
                 ShaderManager.Dispose();
                 ModelManager.Dispose();
                 TexManager.Dispose();
@@ -318,7 +319,7 @@ namespace Rat
                 if(r == null) return;
                 // Resets the texture cache each frame, so the first texture bind of a frame is
                 // never skipped.
-                lastTexture = "";
+                lastTexture.Clear();
 
                 //-- 基本ステート
                 //-- 画面のクリア
@@ -327,8 +328,9 @@ namespace Rat
                 GContext.Enable(EnableMode.DepthTest);
                 GContext.SetDepthFunc(DepthFuncMode.LEqual, true);
                 GContext.SetClearDepth(1.0f);
-                // Clears the screen with the default framebuffer still bound from the previous
-                // frame's state.
+                // The previous frame may have left an offscreen buffer bound, so the screen is
+                // bound before it is cleared.
+                GContext.SetFrameBuffer(null);
                 GContext.Clear();
 
                 GContext.Enable(EnableMode.CullFace);
@@ -534,14 +536,13 @@ namespace Rat
                                     {
                                         continue;
                                     }
-                                    // The cache tracks one name for all units, so a texture
-                                    // already bound on another unit is not rebound here.
-                                    if(texName == lastTexture)
+                                    // The cache tracks the name last bound on each unit.
+                                    if(lastTexture.ContainsKey(uni.TexNo) && lastTexture[uni.TexNo] == texName)
                                     {
                                         continue;
                                     }
                                     GContext.SetTexture(uni.TexNo, tex);
-                                    lastTexture = texName;
+                                    lastTexture[uni.TexNo] = texName;
                                 }
                             }
                             

@@ -68,10 +68,9 @@ namespace Rat
 
         public void AddVertex(Vector3 pos, Vector2 uV, Vector4 color)
         {
-            // This compares VCount*6 with MaxStampCount, not VCount with 6*MaxStampCount, so
-            // adding stops once VCount reaches MaxStampCount/6. With MaxStampCount 100 only 17
-            // vertices are taken, and later ones are silently dropped.
-            if(VCount * 3 * 2 >= MaxStampCount) { return; }
+            // Each stamp takes 6 vertices, so with MaxStampCount 100 vertices past the 600th are
+            // dropped.
+            if(VCount >= 6 * MaxStampCount) { return; }
             Pos[VCount * 3    ]   = pos.X;
             Pos[VCount * 3 + 1]   = pos.Y;
             Pos[VCount * 3 + 2]   = pos.Z;

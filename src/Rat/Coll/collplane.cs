@@ -23,9 +23,7 @@ namespace Rat.Coll
         {
             // 法線ベクトルを準備
             Nor = prmNor.Normalize();
-            // D is taken from the argument as passed, not from the normalized Nor, so when prmNor
-            // is not unit length DistanceFromPoint returns the distance scaled by that length.
-            D = prmNor.Dot(pos) * -1.0f;
+            D = Nor.Dot(pos) * -1.0f;
         }
         public CollPlane(Vector3 pos1, Vector3 pos2, Vector3 pos3)
         {
