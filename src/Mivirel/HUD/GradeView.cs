@@ -86,9 +86,8 @@ namespace Mivirel.HUD
         if(backGround.Color.A < 1.0f) backGround.Color.A += 0.02f;
         if(backGround.Color.A > 1.0f) backGround.Color.A = 1;
         
-        // The scale is clamped to 1.4, so this condition holds only if the scale was set at or
-        // below 1.0 elsewhere.
-        if(backGround.Scale.X <= 1.0f)
+        // The wobble starts once the zoom-in has settled at 1.4.
+        if(backGround.Scale.X <= 1.4f)
         {
           if(tremolo > 0) tremolo--;
           // The amplitude shrinks with the countdown: at 30 it is sin(30)*15, and at 0 the badge
