@@ -476,11 +476,11 @@ namespace Mivirel
 	/// <summary>
 	/// Groups building defs by LineDefs[line][slotSize], sized Line.Count × Slot.Count up front.
 	/// </summary>
-	public class BuioldDefList : WorldObjDefList
+	public class BuildingDefList : WorldObjDefList
 	{
 		public List<List<List<BuildingDef>>> LineDefs = new List<List<List<BuildingDef>>>();
 		
-		public BuioldDefList()
+		public BuildingDefList()
 		{
 			for (int line = 0; line < Mivirel.Line.Count; line++)
 			{

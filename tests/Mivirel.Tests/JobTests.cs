@@ -47,7 +47,7 @@ namespace Mivirel.Tests
             play.Frames(150, "Down");
             Assert.True(Rndr.Ref.GetModelLoadCountMax() > 60);
             Assert.Equal(Rndr.Ref.GetModelLoadCountMax(), Rndr.Ref.GetModelLoadCount());
-            GemeData data = play.Main.GameData;
+            GameData data = play.Main.GameData;
             Assert.True(data.ShowFPS);
             Assert.NotEmpty(data.Animations.Animations);
             Assert.NotEmpty(data.ObstacleDefs.Defs);

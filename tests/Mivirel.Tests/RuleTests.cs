@@ -298,7 +298,7 @@ namespace Mivirel.Tests
         [Fact]
         public void BuildingDefs_ParseKeywordsAndStopAtUnknownToken()
         {
-            BuioldDefList list = new BuioldDefList();
+            BuildingDefList list = new BuildingDefList();
             Load(list.LoadFromFile,
                 "//comment\nPartName House1\nLayer 2\nLine Wall\nSlotSize M\n//roof\nColl 0 300 2000 300\n" +
                 "Chip\nTexPath Image/Building.png\nUV 0 0 256 128\nPos 10 20 2000 300\nChip\nUVWH 64 0 32 32\n" +

@@ -8,7 +8,7 @@ using Rat.Gra;
 
 namespace Mivirel.Scene
 {
-    public class GemeData
+    public class GameData
     {
         public enum SubsceneType
         {
@@ -28,7 +28,7 @@ namespace Mivirel.Scene
         public float      MainRenderResolutionRatio = 1.0f;
         public SubsceneType NextSubscnene = SubsceneType.Load;
 
-        public BuioldDefList       LevelParts = new BuioldDefList();
+        public BuildingDefList     LevelParts = new BuildingDefList();
         public ObstacleDefList     ObstacleDefs = new ObstacleDefList();
         public WorldObjDefList     BackGroundDefList = new WorldObjDefList();
         public WorldObjDefList     StriderDef = new WorldObjDefList();
@@ -43,7 +43,7 @@ namespace Mivirel.Scene
 
         public static string ModelNameMainBuffImage = "MainBuffImage";
 
-        public GemeData(AppData parentData)
+        public GameData(AppData parentData)
         {
             this.AppData = parentData;
 
@@ -74,13 +74,13 @@ namespace Mivirel.Scene
     public class Game : Rat.Scene
     {
         protected AppData  appData;
-        protected GemeData gameData;
+        protected GameData gameData;
 
         //--------------------------------------------------------------------------------
         protected override void initializeImpl(object parentData)
         {
             // まずすべての作業場所を用意
-            gameData = new GemeData((AppData)parentData);
+            gameData = new GameData((AppData)parentData);
             appData = gameData.AppData;
             appData.LoadMode = false;
 
@@ -116,7 +116,7 @@ namespace Mivirel.Scene
             ModelInfo info = new ModelInfo();
             info.SourceType = ModelSourceType.SpriteParam;
             info.SprParam = new SpriteLoadParam();
-            info.SprParam.Name = GemeData.ModelNameMainBuffImage;
+            info.SprParam.Name = GameData.ModelNameMainBuffImage;
             info.SprParam.TexName = FrameBuffTexName.MainBuffTex;
             info.SprParam.TexPath = "";
             info.SprParam.UVSize = 1.0f;
@@ -128,13 +128,13 @@ namespace Mivirel.Scene
             rect.PosWH = new Vector2(renderDstW, renderDstH);
             rect.Deapth = 0f;                                // ビューポートで反映済みなので、ブレンド用デフォルト値固定
             info.SprParam.Rect.Add(rect);
-            Rndr.Ref.AddModelEntryToLoadByInfo(GemeData.ModelNameMainBuffImage, info);
+            Rndr.Ref.AddModelEntryToLoadByInfo(GameData.ModelNameMainBuffImage, info);
         }
 
         //--------------------------------------------------------------------------------
         protected override bool updateImpl()
         {
-            if (gameData.NextSubscnene == GemeData.SubsceneType.Load)
+            if (gameData.NextSubscnene == GameData.SubsceneType.Load)
             {
                 // updateImpl runs only while no sub-scene is active, so each time one ends, the
                 // next one is created from NextSubscnene.

@@ -7,14 +7,14 @@ namespace Mivirel.Scene
 {
 	public class LoadData 
 	{
-		public GemeData GameData
+		public GameData GameData
 			{ get{ return gameData; } set{ gameData = value; } }
 		
 		public HUD.BootBackground BootBackground;
 
-		private GemeData gameData;
+		private GameData gameData;
 
-		public LoadData(GemeData parentData)
+		public LoadData(GameData parentData)
 		{
 			GameData = parentData;
 			BootBackground = new HUD.BootBackground(GameData.MainScreen);
@@ -36,7 +36,7 @@ namespace Mivirel.Scene
 		{
 			// Load mode stays set here; the boot background models are registered first so the
 			// animation can draw while other phases run.
-			loadData = new LoadData(parentData as GemeData);
+			loadData = new LoadData(parentData as GameData);
 			gameData = loadData.GameData;
 			appData = gameData.AppData;
 			appData.LoadMode = true;
@@ -118,7 +118,7 @@ namespace Mivirel.Scene
 				if (modelLoadCount == modelLoadCountMax){
 					darkChange(-1.0f);
 
-					gameData.NextSubscnene = GemeData.SubsceneType.Main;
+					gameData.NextSubscnene = GameData.SubsceneType.Main;
 					return true;
 				}
 			}

@@ -34,7 +34,7 @@ namespace Mivirel.Scene
 		
 		protected override void initializeImpl(object parentData)
 		{
-			mainData = new MainData(parentData as GemeData);
+			mainData = new MainData(parentData as GameData);
 			gameData = mainData.GameData;
 			appData = gameData.AppData;
 			appData.LoadMode = false;

@@ -15,9 +15,9 @@ namespace Mivirel.Scene
 
 
 
-        GemeData _gameData = null;
+        GameData _gameData = null;
 
-        public GemeData GameData
+        public GameData GameData
         {
             get
             {
@@ -72,7 +72,7 @@ namespace Mivirel.Scene
         /// parentData must already hold the loaded definitions, including the "Aozora" background
         /// and the animations, or the lookups here throw.
         /// </summary>
-        public MainData(GemeData parentData)
+        public MainData(GameData parentData)
         {
             GameData = parentData;
 

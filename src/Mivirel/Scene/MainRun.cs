@@ -12,11 +12,11 @@ namespace Mivirel.Scene
     // メインのうち、走っているジョブ
     public class MainRunData
     {
-        private GemeData parentGameData;
+        private GameData parentGameData;
         private MainData parentMainData;
 
         /// ゲームデータ
-        public GemeData GameData { get { return parentGameData; } set { parentGameData = value; } }
+        public GameData GameData { get { return parentGameData; } set { parentGameData = value; } }
 
         /// メインシーティングデータ
         public MainData MainData { get { return parentMainData; } set { parentMainData = value; } }

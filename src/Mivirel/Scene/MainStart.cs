@@ -13,11 +13,11 @@ namespace Mivirel.Scene
     // メインのうち、スタート中のジョブ
     public class MainStartData
     {
-        private GemeData parentGameData;
+        private GameData parentGameData;
         private MainData parentMainData;
 
         /// ゲームデータ
-        public GemeData GameData { get { return parentGameData; } set { parentGameData = value; } }
+        public GameData GameData { get { return parentGameData; } set { parentGameData = value; } }
 
         /// メインデータ
         public MainData MainData { get { return parentMainData; } set { parentMainData = value; } }

@@ -11,13 +11,13 @@ namespace Mivirel.Scene
     // メインのうち、タイトル中のジョブ
     public class MainTitleData
     {
-        private GemeData parentGameData;
+        private GameData parentGameData;
         private MainData parentMainData;
 
         /// <summary>
         /// ゲームデータを取得、設定します。
         /// </summary>
-        public GemeData GameData { get { return parentGameData; } set { parentGameData = value; } }
+        public GameData GameData { get { return parentGameData; } set { parentGameData = value; } }
 
         /// <summary>
         /// メインデータを取得、設定します。

@@ -7,8 +7,8 @@ namespace Mivirel.Scene
     {
         public HUD.PauseMenu PauseMenu;
 
-        GemeData gameData;
-        public GemeData GameData { get { return gameData; } set { gameData = value; } }
+        GameData gameData;
+        public GameData GameData { get { return gameData; } set { gameData = value; } }
         
         MainData mainData;
         public MainData MainData { get { return mainData; } set { mainData = value; } }
@@ -83,7 +83,7 @@ namespace Mivirel.Scene
                     mainRunData.BackToParent = true;
                     mainData.NextSubscnene = MainData.SubsceneType.Title;
                     mainData.BackToParent = true;
-                    gameData.NextSubscnene = GemeData.SubsceneType.Main;
+                    gameData.NextSubscnene = GameData.SubsceneType.Main;
                     return true;
                 }
 

@@ -16,12 +16,12 @@ namespace Mivirel.Scene
         public SanmaScoreView SanmaScoreView;
         public GradeView GradeView;
 
-        public GemeData GameData
+        public GameData GameData
         {
             get { return gameData; }
             set { gameData = value; }
         }
-        private GemeData gameData;
+        private GameData gameData;
 
         public MainData MainData
         {
@@ -120,7 +120,7 @@ namespace Mivirel.Scene
                     mainRunData.BackToParent = true;
                     mainData.NextSubscnene = Scene.MainData.SubsceneType.Title;
                     mainData.BackToParent = true;
-                    gameData.NextSubscnene = Scene.GemeData.SubsceneType.Main;
+                    gameData.NextSubscnene = Scene.GameData.SubsceneType.Main;
                     
                     // True ends this subscene. The remaining updates are skipped on this frame.
                     return true;
