@@ -13,8 +13,8 @@ namespace Mivirel
 		public ActionType Action = ActionType.Run;
 		
 		// パラメタ
-		public static string SoundNameGetSnama = "GetSanma";
-		public static string SoundPathGetSnama = "Sound/push13_b_16bit.wav";
+		public static string SoundNameGetSanma = "GetSanma";
+		public static string SoundPathGetSanma = "Sound/push13_b_16bit.wav";
 		public static string SoundNameHit = "HitSound";
 		public static string SoundPathHit = "Sound/voice015_16bit.wav";
 		public static string SoundNameOverrun = "Overrun";
@@ -30,7 +30,7 @@ namespace Mivirel
 		public static float GroundPosY = 60f;
 		
 		public static float MinSpeed = 0f;
-		public static float NomalSpeed = 5f;
+		public static float NormalSpeed = 5f;
 		public static float MaxSpeed = 17f;
 		public static float SpeedOnDashEnds = 6f;
 		public static float MoveSpeedForward = 8.5f;
@@ -47,7 +47,7 @@ namespace Mivirel
 		public static float MaxDashCount = 600f;
 		
 		public static float InitialVelocJump = 42.5f;
-		public static float GravitAcceleration = -2.5f;
+		public static float GravityAcceleration = -2.5f;
 		public static float MinVelocY = -60f;
 		
 		// 情報
@@ -76,7 +76,7 @@ namespace Mivirel
 		/// SetRunSpeed keeps this within 0..MaxSpeed, so &gt;= MaxSpeed means exactly at the cap
 		/// and &lt;= 0 means exactly zero.
 		/// </summary>
-		float runSpeed      = NomalSpeed;
+		float runSpeed      = NormalSpeed;
 		public float RunSpeed { get { return runSpeed; } }
 		
 		public float JumpOut = 0;
@@ -331,7 +331,7 @@ namespace Mivirel
 			{
 				// From a 42.5 jump, Y speed reaches zero after 17 frames. Falling is capped at -60
 				// per frame.
-				Veloc.Y += GravitAcceleration;
+				Veloc.Y += GravityAcceleration;
 				if (Veloc.Y < MinVelocY) Veloc.Y = MinVelocY;
 			}
 			
@@ -381,7 +381,7 @@ namespace Mivirel
 		
 		public static void LoadSounds()
 		{
-			Snd.Ref.LoadSound(SoundNameGetSnama, SoundPathGetSnama);
+			Snd.Ref.LoadSound(SoundNameGetSanma, SoundPathGetSanma);
 			Snd.Ref.LoadSound(SoundNameHit, SoundPathHit);
 			Snd.Ref.LoadSound(SoundNameOverrun, SoundPathOverrun);
 			Snd.Ref.LoadSound(SoundNameDash, SoundPathDash);
@@ -429,7 +429,7 @@ namespace Mivirel
 		public float GetActualSpeed()
 		{
 			float speed = RunSpeed;
-			float line0to1 = MaxSpeed - NomalSpeed;
+			float line0to1 = MaxSpeed - NormalSpeed;
 			float line1to2 = MaxSpeed - MinSpeed;
 			
 			// Maps run speed quadratically onto 5..17. For example, 0 gives 5, 8.5 gives 8, and 17
@@ -439,9 +439,9 @@ namespace Mivirel
 				(speed / line1to2) *
 				line0to1 /
 				line1to2 +
-				NomalSpeed;
+				NormalSpeed;
 			
-			if (speed < NomalSpeed) speed = NomalSpeed;
+			if (speed < NormalSpeed) speed = NormalSpeed;
 			if (speed >= MaxSpeed) speed = MaxSpeed * 1.2f;
 			return speed;
 		}

@@ -70,7 +70,7 @@ namespace Mivirel.Tests
                 play.Frames(1, start);
                 Assert.Contains(Touch, play.Printed());
                 play.Frames(40);
-                Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscnene);
+                Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscene);
             }
         }
 
@@ -81,12 +81,12 @@ namespace Mivirel.Tests
             play.Frames(200);
             play.Frames(1, "Cross");
             play.Frames(34);
-            Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscnene);
+            Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscene);
             Assert.True(play.Main.Strider.Veloc.Y > 0);
             play.Frames(100);
-            Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscnene);
+            Assert.Equal(MainData.SubsceneType.Start, play.Main.NextSubscene);
             play.Frames(30);
-            Assert.Equal(MainData.SubsceneType.Run, play.Main.NextSubscnene);
+            Assert.Equal(MainData.SubsceneType.Run, play.Main.NextSubscene);
         }
 
         [Fact]
@@ -123,7 +123,7 @@ namespace Mivirel.Tests
                 play.Frames(40);
                 Assert.True(run.BackToParent);
                 Assert.NotSame(run, play.Main);
-                Assert.Equal(MainData.SubsceneType.Title, play.Main.NextSubscnene);
+                Assert.Equal(MainData.SubsceneType.Title, play.Main.NextSubscene);
             }
         }
 
@@ -142,10 +142,10 @@ namespace Mivirel.Tests
 
             play.Frames(1, "Cross");
             Assert.False(runner.OnGround);
-            Assert.Equal(Strider.InitialVelocJump + Strider.GravitAcceleration, runner.Veloc.Y);
+            Assert.Equal(Strider.InitialVelocJump + Strider.GravityAcceleration, runner.Veloc.Y);
             play.Frames(1);
             play.Frames(1, "Cross");
-            Assert.Equal(Strider.InitialVelocJump + 3 * Strider.GravitAcceleration, runner.Veloc.Y);
+            Assert.Equal(Strider.InitialVelocJump + 3 * Strider.GravityAcceleration, runner.Veloc.Y);
 
             // A jump touched in the air waits for the landing.
             play.Frames(1, play.TouchAt(runner.Pos + new Vector3(0, 300, 0)));
@@ -276,7 +276,7 @@ namespace Mivirel.Tests
             play.Frames(1, "Right");
             play.Frames(1, "Cross");
             play.Frames(40);
-            Assert.Equal(MainData.SubsceneType.Title, play.Main.NextSubscnene);
+            Assert.Equal(MainData.SubsceneType.Title, play.Main.NextSubscene);
             Assert.Equal(0, play.Main.SaveData.BestScore);
             File.Delete(Save);
         }

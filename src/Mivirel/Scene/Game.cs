@@ -26,7 +26,7 @@ namespace Mivirel.Scene
         public float      MainBuffHOnDevice;
         public bool       ShowFPS = false;
         public float      MainRenderResolutionRatio = 1.0f;
-        public SubsceneType NextSubscnene = SubsceneType.Load;
+        public SubsceneType NextSubscene = SubsceneType.Load;
 
         public BuildingDefList     LevelParts = new BuildingDefList();
         public ObstacleDefList     ObstacleDefs = new ObstacleDefList();
@@ -34,11 +34,11 @@ namespace Mivirel.Scene
         public WorldObjDefList     StriderDef = new WorldObjDefList();
         public AnimationList       Animations = new AnimationList();
         public WorldObjDefList     ObjectDef = new WorldObjDefList();
-        public List<string>        BGMFilePths = new List<string>();
+        public List<string>        BGMFilePaths = new List<string>();
         public Dictionary<string, string >   SoundDef = new Dictionary<string, string>();
         public int                 PlayingBGM = 0;
         public int                 BGMHasChanged = 60;
-        public int                 BGMHasStoped  = 60;
+        public int                 BGMHasStopped = 60;
         public float BGMVolume = 1.0f;
 
         public static string ModelNameMainBuffImage = "MainBuffImage";
@@ -65,9 +65,9 @@ namespace Mivirel.Scene
             MainBuffImage.Color = new Vector4(1f, 1f, 1f, 1f);
             MainBuffImage.Mount = null;
 
-            BGMFilePths.Add(@"Sound/harunopayapaya.mp3");
-            BGMFilePths.Add(@"Sound/hiryu.mp3");
-            BGMFilePths.Add(@"Sound/luck.mp3");
+            BGMFilePaths.Add(@"Sound/harunopayapaya.mp3");
+            BGMFilePaths.Add(@"Sound/hiryu.mp3");
+            BGMFilePaths.Add(@"Sound/luck.mp3");
         }
     }
 
@@ -134,10 +134,10 @@ namespace Mivirel.Scene
         //--------------------------------------------------------------------------------
         protected override bool updateImpl()
         {
-            if (gameData.NextSubscnene == GameData.SubsceneType.Load)
+            if (gameData.NextSubscene == GameData.SubsceneType.Load)
             {
                 // updateImpl runs only while no sub-scene is active, so each time one ends, the
-                // next one is created from NextSubscnene.
+                // next one is created from NextSubscene.
                 SubScene = new Load();
             }
             else
@@ -153,17 +153,17 @@ namespace Mivirel.Scene
         {}
 
         //--------------------------------------------------------------------------------
-        protected void darkChange(float whitnessChange)
+        protected void darkChange(float whitenessChange)
         {
             // Only the RGB channels are changed and each is clamped to 0..1. Alpha is left as it
             // is.
-            gameData.MainBuffImage.Color.X += whitnessChange;
+            gameData.MainBuffImage.Color.X += whitenessChange;
             if (gameData.MainBuffImage.Color.X < 0f) gameData.MainBuffImage.Color.X = 0f;
             if (gameData.MainBuffImage.Color.X > 1f) gameData.MainBuffImage.Color.X = 1f;
-            gameData.MainBuffImage.Color.Y += whitnessChange;
+            gameData.MainBuffImage.Color.Y += whitenessChange;
             if (gameData.MainBuffImage.Color.Y < 0f) gameData.MainBuffImage.Color.Y = 0f;
             if (gameData.MainBuffImage.Color.Y > 1f) gameData.MainBuffImage.Color.Y = 1f;
-            gameData.MainBuffImage.Color.Z += whitnessChange;
+            gameData.MainBuffImage.Color.Z += whitenessChange;
             if (gameData.MainBuffImage.Color.Z < 0f) gameData.MainBuffImage.Color.Z = 0f;
             if (gameData.MainBuffImage.Color.Z > 1f) gameData.MainBuffImage.Color.Z = 1f;
         }

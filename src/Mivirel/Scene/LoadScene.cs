@@ -28,7 +28,7 @@ namespace Mivirel.Scene
 		private int Phase = 0;
 		
 		private Stopwatch stopwatch = new Stopwatch();
-		private long lastTimeStriderSteped = 0;
+		private long lastTimeStriderStepped = 0;
 		
 		public Load(){}
 		
@@ -45,7 +45,7 @@ namespace Mivirel.Scene
 			hUDToDraw.Add(loadData.BootBackground);
 			
 			stopwatch.Start();
-			lastTimeStriderSteped = stopwatch.ElapsedMilliseconds;
+			lastTimeStriderStepped = stopwatch.ElapsedMilliseconds;
 			gameData.ShowFPS = true;
 		}
 		
@@ -59,7 +59,7 @@ namespace Mivirel.Scene
 			// Each phase does one step per frame so the boot animation keeps updating between
 			// heavy loads.
 			if (Phase == 0){
-				Snd.Ref.PlayBGM(gameData.BGMFilePths[0], 1.0f);
+				Snd.Ref.PlayBGM(gameData.BGMFilePaths[0], 1.0f);
 				
 			    Main.LoadSounds();
 	            Strider.LoadSounds();
@@ -118,7 +118,7 @@ namespace Mivirel.Scene
 				if (modelLoadCount == modelLoadCountMax){
 					darkChange(-1.0f);
 
-					gameData.NextSubscnene = GameData.SubsceneType.Main;
+					gameData.NextSubscene = GameData.SubsceneType.Main;
 					return true;
 				}
 			}
@@ -126,9 +126,9 @@ namespace Mivirel.Scene
 			loadData.BootBackground.Update();
 			
 			// Steps the boot animation about every 100 ms, apart from the frame rate.
-			if (stopwatch.ElapsedMilliseconds > lastTimeStriderSteped + 100){
+			if (stopwatch.ElapsedMilliseconds > lastTimeStriderStepped + 100){
 				loadData.BootBackground.ProcStrider();
-				lastTimeStriderSteped = stopwatch.ElapsedMilliseconds;
+				lastTimeStriderStepped = stopwatch.ElapsedMilliseconds;
 			}
 			
 			return false;

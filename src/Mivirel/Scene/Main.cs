@@ -40,7 +40,7 @@ namespace Mivirel.Scene
 			appData.LoadMode = false;
 			mainData.SaveData.Load();
 			mainData.BestScoreView.SetScore(mainData.SaveData.BestScore);
-			InitilizeCount = 0;
+			InitializeCount = 0;
 			if (!gameData.ShowFPS) {
 			}
 		}
@@ -49,7 +49,7 @@ namespace Mivirel.Scene
 		/// Counts warm-up frames; the first 40 updates only scroll the scenery so the rooftops are
 		/// already built when a subscene starts.
 		/// </summary>
-		int InitilizeCount = 0;
+		int InitializeCount = 0;
 		
 		protected override bool updateImpl() {
 			if (mainData.BackToParent) {
@@ -57,16 +57,16 @@ namespace Mivirel.Scene
 			} else {
 				// 40 frames at 50 units each pre-scrolls 2000 units, with no fish or obstacles
 				// spawned because generateNewSanma is false.
-				if (InitilizeCount < 40) {
+				if (InitializeCount < 40) {
 					solveBuildings(50f, false);
-					InitilizeCount++;
-				} else if (mainData.NextSubscnene == MainData.SubsceneType.Title) {
+					InitializeCount++;
+				} else if (mainData.NextSubscene == MainData.SubsceneType.Title) {
 					SubScene = new MainTitle();
 					SubScene.Initialize(mainData);
-				} else if (mainData.NextSubscnene == MainData.SubsceneType.Start) {
+				} else if (mainData.NextSubscene == MainData.SubsceneType.Start) {
 					SubScene = new MainStart();
 					SubScene.Initialize(mainData);
-				} else if (mainData.NextSubscnene == MainData.SubsceneType.Run) {
+				} else if (mainData.NextSubscene == MainData.SubsceneType.Run) {
 					SubScene = new MainRun();
 					SubScene.Initialize(mainData);
 				}
@@ -81,8 +81,8 @@ namespace Mivirel.Scene
 		
 		protected void solveCamera() {
 			Vector3 focusTo = mainData.Strider.Pos + new Vector3(0f, (float)Strider.PosCameraFocusTo, 0f);
-			float maxSpeedDef = Strider.MaxSpeed - Strider.NomalSpeed;
-			float speedDef = mainData.Strider.GetActualSpeed() - Strider.NomalSpeed;
+			float maxSpeedDef = Strider.MaxSpeed - Strider.NormalSpeed;
+			float speedDef = mainData.Strider.GetActualSpeed() - Strider.NormalSpeed;
 			// Zoom is 1 at normal speed and 2 at MaxSpeed, e.g. halfway between the two gives 1.5;
 			// slower than normal is clamped to 1.
 			float zoomScale = speedDef / maxSpeedDef + 1f;
@@ -114,7 +114,7 @@ namespace Mivirel.Scene
 						mainData.Strider.Boosted = 120f;
 						sanma.Mode = Sanma.ModeType.Destructing;
 						sanma.TimeToFinish = 20f;
-						Snd.Ref.PlaySound(Strider.SoundNameGetSnama);
+						Snd.Ref.PlaySound(Strider.SoundNameGetSanma);
 					}
 				}
 			}
@@ -245,7 +245,7 @@ namespace Mivirel.Scene
 		/// <summary>
 		/// Chance, in percent, that a building with designed obstacles actually gets one.
 		/// </summary>
-		public static int DesignedObstacleSpwanRatioPercent = 50;
+		public static int DesignedObstacleSpawnRatioPercent = 50;
 		
 		protected void updateBGM() {
 			float nowVolume = Snd.Ref.GetBGMVolume();
@@ -255,22 +255,22 @@ namespace Mivirel.Scene
 				Snd.Ref.SetBGMVolume(nowVolume - diff * 0.1f);
 			}
 			if (Snd.Ref.IsBGMStopped()) {
-				// BGMHasStoped must count down 60 silent frames, and BGMHasChanged 60 frames after
+				// BGMHasStopped must count down 60 silent frames, and BGMHasChanged 60 frames after
 				// a change, before the next track starts; this avoids skipping when IsBGMStopped
 				// briefly reports true.
-				if (gameData.BGMHasStoped > 0) gameData.BGMHasStoped--;
+				if (gameData.BGMHasStopped > 0) gameData.BGMHasStopped--;
 			} else {
-				gameData.BGMHasStoped = 60;
+				gameData.BGMHasStopped = 60;
 			}
 			if (gameData.BGMHasChanged > 0) gameData.BGMHasChanged--;
-			if (gameData.BGMHasChanged <= 0 && gameData.BGMHasStoped <= 0 && Snd.Ref.IsBGMStopped()) {
+			if (gameData.BGMHasChanged <= 0 && gameData.BGMHasStopped <= 0 && Snd.Ref.IsBGMStopped()) {
 				gameData.PlayingBGM++;
 				// Tracks rotate in list order and wrap to the first.
-				if (gameData.PlayingBGM > gameData.BGMFilePths.Count - 1) gameData.PlayingBGM = 0;
+				if (gameData.PlayingBGM > gameData.BGMFilePaths.Count - 1) gameData.PlayingBGM = 0;
 				float vol = 1f;
 				// The track at index 2 is played at 70% volume.
 				if (gameData.PlayingBGM == 2) vol = 0.7f;
-				Snd.Ref.PlayBGM(gameData.BGMFilePths[gameData.PlayingBGM], vol);
+				Snd.Ref.PlayBGM(gameData.BGMFilePaths[gameData.PlayingBGM], vol);
 				gameData.BGMHasChanged = 60;
 			}
 		}
@@ -406,7 +406,7 @@ namespace Mivirel.Scene
 		protected void mainScreenToWorld(out float worldX, out float worldY, int screenX, int screenY) {
 			Vector3 pntScr = new Vector3((float)screenX, (float)screenY, 0f);
 			// Screen pixels go to normalized coordinates, then the inverse view-projection takes
-			// them to world space; worldnToMainScreen does the reverse.
+			// them to world space; worldToMainScreen does the reverse.
 			Vector3 pntOrth = gameData.MainScreen.ScreenProjectMatrix.TransformPoint(pntScr);
 			Matrix4 inv = mainData.MainCamera.GetViewProjectionMatrix().Inverse();
 			Vector3 wld = inv.TransformPoint(pntOrth);
@@ -414,7 +414,7 @@ namespace Mivirel.Scene
 			worldY = wld.Y;
 		}
 		
-		protected void worldnToMainScreen(out float screenX, out float screenY, float worldX, float worldY) {
+		protected void worldToMainScreen(out float screenX, out float screenY, float worldX, float worldY) {
 			Vector3 wld = new Vector3(worldX, worldY, 0f);
 			Matrix4 camVP = mainData.MainCamera.GetViewProjectionMatrix();
 			Vector3 pntOrth = camVP.TransformPoint(wld);
@@ -467,7 +467,7 @@ namespace Mivirel.Scene
 		protected bool checkDesignedObstacle(int level) {
 			bool res = false;
 			int rand = mainData.RandomToBuild.Next(100);
-			if (rand < DesignedObstacleSpwanRatioPercent) {
+			if (rand < DesignedObstacleSpawnRatioPercent) {
 				res = true;
 			}
 			return res;

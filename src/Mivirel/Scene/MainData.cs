@@ -11,7 +11,7 @@ namespace Mivirel.Scene
 
         // 各シーンで共通に使うもの
         public bool BackToParent = false;
-        public SubsceneType NextSubscnene = SubsceneType.Title;
+        public SubsceneType NextSubscene = SubsceneType.Title;
 
 
 

@@ -262,7 +262,7 @@ namespace Mivirel.Scene
                 mainData.TouchView.SetMode(false);
 
                 // Moves the touch marker onto the target point while a command is active.
-                worldnToMainScreen(out mainData.TouchView.Pos.X, out mainData.TouchView.Pos.Y, mainData.Strider.commandPosX, mainData.Strider.commandPosY);
+                worldToMainScreen(out mainData.TouchView.Pos.X, out mainData.TouchView.Pos.Y, mainData.Strider.commandPosX, mainData.Strider.commandPosY);
 
                 if (mainData.Strider.Command == Strider.CommandType.Left)
                 {

@@ -101,7 +101,7 @@ namespace Mivirel.Scene
             mainStartData.TimeToNext--;
             if (mainStartData.TimeToNext < 0)
             {
-                mainData.NextSubscnene = MainData.SubsceneType.Run;
+                mainData.NextSubscene = MainData.SubsceneType.Run;
                 return true;
             }
 

@@ -85,7 +85,7 @@ namespace Mivirel.Scene
                 if (mainTitleData.SceneChangeCount < 0)
                 {
                     darkChange(1.0f);
-                    mainData.NextSubscnene = MainData.SubsceneType.Start;
+                    mainData.NextSubscene = MainData.SubsceneType.Start;
                     return true;
                 }
                 mainTitleData.SceneChangeCount--;

@@ -81,9 +81,9 @@ namespace Mivirel.Scene
                     // Flags on the run, main and game data together route the return to the title
                     // subscene of Main.
                     mainRunData.BackToParent = true;
-                    mainData.NextSubscnene = MainData.SubsceneType.Title;
+                    mainData.NextSubscene = MainData.SubsceneType.Title;
                     mainData.BackToParent = true;
-                    gameData.NextSubscnene = GameData.SubsceneType.Main;
+                    gameData.NextSubscene = GameData.SubsceneType.Main;
                     return true;
                 }
 

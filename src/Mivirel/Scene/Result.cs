@@ -11,7 +11,7 @@ namespace Mivirel.Scene
 {
     public class ResultData
     {
-        public ResultTitleView ResultTtitleView;
+        public ResultTitleView ResultTitleView;
         public ResultScoreView ResultScoreView;
         public SanmaScoreView SanmaScoreView;
         public GradeView GradeView;
@@ -50,7 +50,7 @@ namespace Mivirel.Scene
             GameData = MainData.GameData;
 
 
-            ResultTtitleView = new ResultTitleView(GameData.MainScreen);
+            ResultTitleView = new ResultTitleView(GameData.MainScreen);
             ResultScoreView = new ResultScoreView(GameData.MainScreen);
             SanmaScoreView = new SanmaScoreView(GameData.MainScreen);
             GradeView = new GradeView(GameData.MainScreen);
@@ -89,7 +89,7 @@ namespace Mivirel.Scene
             }
 
             
-            hUDToDraw.Add(resultData.ResultTtitleView);
+            hUDToDraw.Add(resultData.ResultTitleView);
             hUDToDraw.Add(resultData.ResultScoreView);
             hUDToDraw.Add(resultData.SanmaScoreView);
             hUDToDraw.Add(resultData.GradeView);
@@ -118,9 +118,9 @@ namespace Mivirel.Scene
                 if (resultData.SceneChangeCount < 0)
                 {
                     mainRunData.BackToParent = true;
-                    mainData.NextSubscnene = Scene.MainData.SubsceneType.Title;
+                    mainData.NextSubscene = Scene.MainData.SubsceneType.Title;
                     mainData.BackToParent = true;
-                    gameData.NextSubscnene = Scene.GameData.SubsceneType.Main;
+                    gameData.NextSubscene = Scene.GameData.SubsceneType.Main;
                     
                     // True ends this subscene. The remaining updates are skipped on this frame.
                     return true;
@@ -168,7 +168,7 @@ namespace Mivirel.Scene
             // after 150.
             if (resultData.arrangementCount < 0)
             {
-                resultData.ResultTtitleView.SetMode(false);
+                resultData.ResultTitleView.SetMode(false);
                 resultData.ResultScoreView.SetMode(false);
                 resultData.SanmaScoreView.SetMode(false);
                 resultData.GradeView.SetMode(false);
@@ -176,7 +176,7 @@ namespace Mivirel.Scene
             }
             else if (resultData.arrangementCount < 30)
             {
-                resultData.ResultTtitleView.SetMode(true);
+                resultData.ResultTitleView.SetMode(true);
                 resultData.ResultScoreView.SetMode(false);
                 resultData.SanmaScoreView.SetMode(false);
                 resultData.GradeView.SetMode(false);
@@ -184,7 +184,7 @@ namespace Mivirel.Scene
             }
             else if (resultData.arrangementCount < 60)
             {
-                resultData.ResultTtitleView.SetMode(true);
+                resultData.ResultTitleView.SetMode(true);
                 resultData.ResultScoreView.SetMode(true);
                 resultData.SanmaScoreView.SetMode(false);
                 resultData.GradeView.SetMode(false);
@@ -192,7 +192,7 @@ namespace Mivirel.Scene
             }
             else if (resultData.arrangementCount < 90)
             {
-                resultData.ResultTtitleView.SetMode(true);
+                resultData.ResultTitleView.SetMode(true);
                 resultData.ResultScoreView.SetMode(true);
                 resultData.SanmaScoreView.SetMode(true);
                 resultData.GradeView.SetMode(false);
@@ -200,7 +200,7 @@ namespace Mivirel.Scene
             }
             else if (resultData.arrangementCount < 150)
             {
-                resultData.ResultTtitleView.SetMode(true);
+                resultData.ResultTitleView.SetMode(true);
                 resultData.ResultScoreView.SetMode(true);
                 resultData.SanmaScoreView.SetMode(true);
                 resultData.GradeView.SetMode(true);
@@ -208,7 +208,7 @@ namespace Mivirel.Scene
             }
             else
             {
-                resultData.ResultTtitleView.SetMode(true);
+                resultData.ResultTitleView.SetMode(true);
                 resultData.ResultScoreView.SetMode(true);
                 resultData.SanmaScoreView.SetMode(true);
                 resultData.GradeView.SetMode(true);
@@ -239,7 +239,7 @@ namespace Mivirel.Scene
                 stampATime = true;
             }
             
-            resultData.ResultTtitleView.Update();
+            resultData.ResultTitleView.Update();
             resultData.SanmaScoreView.SetScore(mainData.Strider.Level);
             resultData.SanmaScoreView.Update();
             resultData.ResultScoreView.SetScore(mainData.Strider.Score);
