@@ -51,7 +51,7 @@ namespace Mivirel
         /// Queues this part's sprite for loading under the given name. The texture path also serves
         /// as the texture name, so parts that share a file share one texture entry.
         /// </summary>
-        public void AddModelLoadEntry(string name, int offsetY, float deapth)
+        public void AddModelLoadEntry(string name, int offsetY, float depth)
         {
             // 画像読み込み。
             Rat.Gra.ModelInfo info = new Rat.Gra.ModelInfo();
@@ -63,7 +63,7 @@ namespace Mivirel
             info.SprParam.UVSize = TexSize;
 
             Rat.Gra.SpriteRect spriteRect;
-            GetSpriteRect(out spriteRect, offsetY, deapth);
+            GetSpriteRect(out spriteRect, offsetY, depth);
             info.SprParam.Rect.Add(spriteRect);
             Rndr.Ref.AddModelEntryToLoadByInfo(name, info);
         }
@@ -72,7 +72,7 @@ namespace Mivirel
         /// SpriteRect を返す.
         /// </summary>
         /// <param name="rect"></param>
-        public void GetSpriteRect(out  Rat.Gra.SpriteRect rect,int offsetY ,float deapth)
+        public void GetSpriteRect(out  Rat.Gra.SpriteRect rect,int offsetY ,float depth)
         {
 
             rect = new Rat.Gra.SpriteRect();
@@ -99,7 +99,7 @@ namespace Mivirel
 
 
             rect.Pos0 = new Vector2(PosLeft,  offsetY + PosBottom);
-            rect.Deapth = deapth;
+            rect.Depth = depth;
 
         }
 

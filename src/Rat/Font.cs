@@ -76,7 +76,7 @@ namespace Rat
             		sr.UVWH = new Vector2(font.CharUVSize - 4, font.CharUVSize - 4);
 	        		sr.Pos0 = new Vector2(0,0);
 	        		sr.PosWH = new Vector2(1,1);
-	        		sr.Deapth = 0;
+	        		sr.Depth = 0;
             		modelInfo.SprParam.Rect.Add(sr);
 	        		
             		renderer.AddModelEntryToLoadByInfo(Chars[character].Model, modelInfo);
@@ -209,7 +209,7 @@ namespace Rat
 			Matrix4 localMat;
 
 			if (Mount != null){
-				localMat = Mount.GetLoacalScreenMatrix();
+				localMat = Mount.GetLocalScreenMatrix();
 			}
 			else{
 				localMat = Matrix4.Identity;

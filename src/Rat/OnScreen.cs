@@ -30,7 +30,7 @@ namespace Rat
 		/// local origin before scaling and rotation apply. Mount chains recurse with no cycle
 		/// check, so an element must never be its own ancestor.
 		/// </summary>
-		public Matrix4 GetLoacalScreenMatrix(){
+		public Matrix4 GetLocalScreenMatrix(){
 			// For centered alignment the origin moves by -Center; Left/Top keep 0, Right/Bottom
 			// shift by the full Size, e.g. Size.X 100 with Right gives X -100.
 			Vector3 centerToAligned = -Center;
@@ -45,7 +45,7 @@ namespace Rat
 			Matrix4 posMat = Matrix4.Translation(Pos);
 			
 			if (Mount != null){
-				Matrix4 mountMat = Mount.GetLoacalScreenMatrix();
+				Matrix4 mountMat = Mount.GetLocalScreenMatrix();
 				return mountMat * posMat * rotMat * scaleMat * centerToAlignedMat;
 			}
 			else {
@@ -93,7 +93,7 @@ namespace Rat
 			ModelRequest modelRequest = new ModelRequest();
 			modelRequest.ModelName = ModelName;
 			// Final WVP is screen projection times this element's chained local matrix.
-			modelRequest.Uniforms.Add(UniformName.WVP, screen.ScreenProjectMatrix * GetLoacalScreenMatrix());
+			modelRequest.Uniforms.Add(UniformName.WVP, screen.ScreenProjectMatrix * GetLocalScreenMatrix());
 			modelRequest.Uniforms.Add(UniformName.Filter, Color);
 			requestGroup.ModelRequest.Add(modelRequest);
 		}
@@ -115,7 +115,7 @@ namespace Rat
 		public void AddModelRequest(RequestGroup requestGroup){
 			ModelRequest modelRequest = new ModelRequest();
 			modelRequest.ModelName = ModelName;
-			modelRequest.Uniforms.Add(UniformName.WVP, screen.ScreenProjectMatrix * GetLoacalScreenMatrix());
+			modelRequest.Uniforms.Add(UniformName.WVP, screen.ScreenProjectMatrix * GetLocalScreenMatrix());
 			modelRequest.Uniforms.Add(UniformName.Filter, Color);
 			requestGroup.ModelRequest.Add(modelRequest);
 		}

@@ -121,11 +121,11 @@ namespace Rat
 			return Matrix4.Inverse(GetLocalWorldMatrix());
 		}
 		
-		public virtual Vector3 WorldDirectToLoacal(Vector3 direction){
+		public virtual Vector3 WorldDirectToLocal(Vector3 direction){
 			return GetWorldLocalMatrix().TransformVector(direction).Normalize();
 		}
 		
-		public virtual Vector3 WorldPointToLoacal(Vector3 point){
+		public virtual Vector3 WorldPointToLocal(Vector3 point){
 			return GetWorldLocalMatrix().TransformPoint(point);
 		}
 		

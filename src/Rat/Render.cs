@@ -39,10 +39,10 @@ namespace Rat
 		/// </summary>
 		public ViewportRatio ViewportRatio = new ViewportRatio();  // 以前のViweportを踏襲したい場合のために、そそれを参照可能にしておく
 
-		public bool EnableDeapthTest;
-		public bool WriteDeapth;
+		public bool EnableDepthTest;
+		public bool WriteDepth;
 		public bool ClearColorBeforeDraw;
-		public bool ClearDeapthBeforeDraw;
+		public bool ClearDepthBeforeDraw;
 		public Vector4 ClearColor = new Vector4 (0f, 0f, 0f, 0f);
 		public BlendMode BlendMode;
 		public List<ModelRequest> ModelRequest = new List<ModelRequest> (20);
@@ -53,10 +53,10 @@ namespace Rat
 		/// </summary>
 		public RequestGroup(){
 			RenderTargetName = "";
-			EnableDeapthTest = true;
-			WriteDeapth = true;
+			EnableDepthTest = true;
+			WriteDepth = true;
 			ClearColorBeforeDraw = false;
-			ClearDeapthBeforeDraw = false;
+			ClearDepthBeforeDraw = false;
 			BlendMode = Rat.BlendMode.None;
 		}
 

@@ -180,8 +180,8 @@ namespace Rat
                 fbi.Target = new RenderTarget(ti.Tex, 0);
                 fbi.Buffer = new FrameBuffer();
                 fbi.Buffer.SetColorTarget(fbi.Target);
-                fbi.Deapth = new DepthBuffer(width, height, PixelFormat.Depth24Stencil8);
-                fbi.Buffer.SetDepthTarget(fbi.Deapth);
+                fbi.Depth = new DepthBuffer(width, height, PixelFormat.Depth24Stencil8);
+                fbi.Buffer.SetDepthTarget(fbi.Depth);
 
                 frameBufferManager.Add(name, fbi);
             }
@@ -214,11 +214,11 @@ namespace Rat
                 if(ModelManager.ContainsKey(name)){return;}
 
                 loadRequested               = true;
-                ModelEntry modeEntryToLoad  = new ModelEntry();
-                modeEntryToLoad.SourceType  = modelInfo.SourceType;
-                modeEntryToLoad.MqoParam    = modelInfo.MqoParam;
-                modeEntryToLoad.SprParam    = modelInfo.SprParam;
-                ModelManager.Add(name, modeEntryToLoad);
+                ModelEntry modelEntryToLoad = new ModelEntry();
+                modelEntryToLoad.SourceType = modelInfo.SourceType;
+                modelEntryToLoad.MqoParam   = modelInfo.MqoParam;
+                modelEntryToLoad.SprParam   = modelInfo.SprParam;
+                ModelManager.Add(name, modelEntryToLoad);
             }
         }
 
@@ -289,20 +289,20 @@ namespace Rat
                 if (loadRequested)
                 {
                     updateModelLoad();
-                    lardAllTex();
+                    loadAllTex();
                 }
             }
         }
 
         /// <summary>
-        /// renderProced is true only when a complete request was drawn. With no new request nothing
+        /// rendered is true only when a complete request was drawn. With no new request nothing
         /// is drawn and the flag stays false.
         /// </summary>
-        public void Render(out bool renderProced)
+        public void Render(out bool rendered)
         {
             lock (mainSync)
             {
-                renderProced = false;
+                rendered = false;
 
                 //-- Request 取得
                 RenderRequest r = null;
@@ -361,17 +361,17 @@ namespace Rat
                     }
 
                     // When neither flag is set, the target keeps its contents.
-                    if(      true  == x.ClearColorBeforeDraw && true  == x.ClearDeapthBeforeDraw) 
+                    if(      true  == x.ClearColorBeforeDraw && true  == x.ClearDepthBeforeDraw) 
                     {
                         GContext.SetClearColor(x.ClearColor);
                         GContext.Clear();
                     }
-                    else if( true  == x.ClearColorBeforeDraw && false == x.ClearDeapthBeforeDraw) 
+                    else if( true  == x.ClearColorBeforeDraw && false == x.ClearDepthBeforeDraw) 
                     {
                         GContext.SetClearColor(x.ClearColor);
                         GContext.Clear(ClearMask.Color);
                     }
-                    else if( false == x.ClearColorBeforeDraw && true  == x.ClearDeapthBeforeDraw) 
+                    else if( false == x.ClearColorBeforeDraw && true  == x.ClearDepthBeforeDraw) 
                     {
                         GContext.Clear(ClearMask.Depth);
                     } 
@@ -398,10 +398,10 @@ namespace Rat
                         GContext.SetBlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One);
                     }
 
-                    if(x.EnableDeapthTest == true)
+                    if(x.EnableDepthTest == true)
                     {
                         GContext.Enable(EnableMode.DepthTest);
-                        GContext.SetDepthFunc(DepthFuncMode.LEqual, x.WriteDeapth);
+                        GContext.SetDepthFunc(DepthFuncMode.LEqual, x.WriteDepth);
                     }
                     else
                     {
@@ -551,7 +551,7 @@ namespace Rat
                     }
                 }
                 
-                renderProced = true;
+                rendered = true;
             }
         }
 
@@ -575,7 +575,7 @@ namespace Rat
                 if(me.Model == null)
                 {
                     me.Load();  
-                    // Registers each named texture once, by name, to be loaded by lardAllTex. The
+                    // Registers each named texture once, by name, to be loaded by loadAllTex. The
                     // first path seen for a name wins.
                     foreach(ModelPart mp in me.Model.Part)
                     {
@@ -601,7 +601,7 @@ namespace Rat
         /// <summary>
         /// Loads all models in one pass. Nothing in this class calls it.
         /// </summary>
-        private void lardAllModel()
+        private void loadAllModel()
         {
             foreach(ModelEntry me in ModelManager.Values)
             {
@@ -623,7 +623,7 @@ namespace Rat
             }
         }
 
-        private void lardAllTex()
+        private void loadAllTex()
         {
             foreach(TexInfo ti in TexManager.Values)
             {

@@ -85,7 +85,7 @@ namespace Rat
             VCount++;
         }
 
-        public void AddStamp(string texPath, int uvX, int uvY, int uvW, int uvH, Vector2 pos, float deapth)
+        public void AddStamp(string texPath, int uvX, int uvY, int uvW, int uvH, Vector2 pos, float depth)
         {
         }
 

@@ -95,7 +95,7 @@ namespace Mivirel.HUD
       modelinfo.SprParam.Rect[0].UVWH      = new Sce.PlayStation.Core.Vector2(960, -544);
       modelinfo.SprParam.Rect[0].Pos0      = new Sce.PlayStation.Core.Vector2(0, 0);
       modelinfo.SprParam.Rect[0].PosWH     = new Sce.PlayStation.Core.Vector2(960, 544);
-      modelinfo.SprParam.Rect[0].Deapth    = 0.0f;
+      modelinfo.SprParam.Rect[0].Depth     = 0.0f;
       renderer.AddModelEntryToLoadByInfo(modelNameBootBackground, modelinfo);
 
       // Six frames sit side by side in one row of the texture: frame i starts at U = 128*i, so
@@ -117,7 +117,7 @@ namespace Mivirel.HUD
         // frames.
         modelinfo.SprParam.Rect[0].Pos0      = new Sce.PlayStation.Core.Vector2(584, 86);
         modelinfo.SprParam.Rect[0].PosWH     = new Sce.PlayStation.Core.Vector2(128, 128);
-        modelinfo.SprParam.Rect[0].Deapth    = 0.0f;
+        modelinfo.SprParam.Rect[0].Depth     = 0.0f;
         renderer.AddModelEntryToLoadByInfo(name, modelinfo);
       }
       return;

@@ -107,7 +107,7 @@ namespace Mivirel.HUD
       modelinfo.SprParam.Rect[0].UVWH      = new Sce.PlayStation.Core.Vector2(48, -48);
       modelinfo.SprParam.Rect[0].Pos0      = new Sce.PlayStation.Core.Vector2(0, 0);
       modelinfo.SprParam.Rect[0].PosWH     = new Sce.PlayStation.Core.Vector2(48, 48);
-      modelinfo.SprParam.Rect[0].Deapth    = 0.0f;
+      modelinfo.SprParam.Rect[0].Depth     = 0.0f;
       renderer.AddModelEntryToLoadByInfo(modelNameDashBack, modelinfo);
 
       modelinfo = new ModelInfo();
@@ -122,7 +122,7 @@ namespace Mivirel.HUD
       modelinfo.SprParam.Rect[0].UVWH      = new Sce.PlayStation.Core.Vector2(48, -48);
       modelinfo.SprParam.Rect[0].Pos0      = new Sce.PlayStation.Core.Vector2(0, 0);
       modelinfo.SprParam.Rect[0].PosWH     = new Sce.PlayStation.Core.Vector2(48, 48);
-      modelinfo.SprParam.Rect[0].Deapth    = 0.0f;
+      modelinfo.SprParam.Rect[0].Depth     = 0.0f;
       renderer.AddModelEntryToLoadByInfo(modelNameDashHand, modelinfo);
     }
   }

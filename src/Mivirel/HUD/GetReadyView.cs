@@ -122,7 +122,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(882, -230);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(882, 230);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameGetReadyBack, modelInfo);
             }
 

@@ -114,7 +114,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (298, -106);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (0,0);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (298, 106);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameResultTitleBack, modelInfo);
 		}
 	}
@@ -253,7 +253,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (200, -44);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (0,-22);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (200, 44);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameSmallScoreBestTitle, modelInfo);
 			modelInfo = new ModelInfo ();
 			modelInfo.SourceType = ModelSourceType.SpriteParam;
@@ -267,7 +267,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (192, -50);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (0,-25);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (192, 50);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameSmallScoreSanmaTitle, modelInfo);
 
 			modelInfo = new ModelInfo ();
@@ -282,7 +282,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (78, -44);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (0,-22);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (78, 44);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameSmallScoreLevelTitle, modelInfo);
 
 			modelInfo = new ModelInfo ();
@@ -297,7 +297,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (34, -38);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (-17,-19);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (34, 38);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameSmallScoreUnit, modelInfo);
 			modelInfo = new ModelInfo ();
 			modelInfo.SourceType = ModelSourceType.SpriteParam;
@@ -311,7 +311,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect [0].UVWH = new Vector2 (34, -38);
 			modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (-17, -19);
 			modelInfo.SprParam.Rect [0].PosWH = new Vector2 (34, 38);
-			modelInfo.SprParam.Rect [0].Deapth = 0;
+			modelInfo.SprParam.Rect [0].Depth = 0;
 			renderer.AddModelEntryToLoadByInfo (modelNameSmallSanmaUnit, modelInfo);
 			// The digit glyphs sit side by side in a 34-wide row. Model "SmallScoreNum_" + n uses
 			// column n.
@@ -328,7 +328,7 @@ namespace Mivirel.HUD
 				modelInfo.SprParam.Rect [0].UVWH = new Vector2 (34, -38);
 				modelInfo.SprParam.Rect [0].Pos0 = new Vector2 (-17, -19);
 				modelInfo.SprParam.Rect [0].PosWH = new Vector2 (34, 38);
-				modelInfo.SprParam.Rect [0].Deapth = 0;
+				modelInfo.SprParam.Rect [0].Depth = 0;
 				renderer.AddModelEntryToLoadByInfo (modelInfo.SprParam.Name, modelInfo);
 			}
 		}

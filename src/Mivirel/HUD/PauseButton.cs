@@ -83,7 +83,7 @@ namespace Mivirel.HUD
                 // offset above relies on.
                 info.SprParam.Rect[0].Pos0 = new Vector2(-24.0f, -24.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(48.0f, 48.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNamePauseButton, info);
             }

@@ -173,7 +173,7 @@ namespace Mivirel.HUD
         /// </summary>
         public void GetResumeButtonPos(out int left, out int top, out int right, out int bottom)
         {
-            Matrix4 m = resumeText.GetLoacalScreenMatrix();
+            Matrix4 m = resumeText.GetLocalScreenMatrix();
 
             Vector2 vLeftTop = m.TransformPoint(new Vector2(-115.0f, -115.0f));
             left = (int)(vLeftTop.X);
@@ -207,7 +207,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(254.0f, -130.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(-129.0f, -65.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(254.0f, 130.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNamePauseResume, info);
             }
@@ -227,7 +227,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(254.0f, -130.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(-129.0f, -65.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(254.0f, 130.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNamePauseReturn, info);
             }
@@ -249,7 +249,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(256.0f, -200.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(-128.0f, -100.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(256.0f, 200.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNamePauseKitty, info);
             }

@@ -178,7 +178,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(107, -120);
                 info.SprParam.Rect[0].Pos0 = new Vector2(-53, -60);
                 info.SprParam.Rect[0].PosWH = new Vector2(107, 120);
-                info.SprParam.Rect[0].Deapth = 0;
+                info.SprParam.Rect[0].Depth = 0;
 
                 renderer.AddModelEntryToLoadByInfo(ScoreView.modelNameScoreUnit, info);
             }
@@ -212,7 +212,7 @@ namespace Mivirel.HUD
                     info.SprParam.Rect[0].UVWH = new Vector2(107, -120);
                     info.SprParam.Rect[0].Pos0 = new Vector2(-53, -60);
                     info.SprParam.Rect[0].PosWH = new Vector2(107, 120);
-                    info.SprParam.Rect[0].Deapth = 0;
+                    info.SprParam.Rect[0].Depth = 0;
 
                     renderer.AddModelEntryToLoadByInfo(info.SprParam.Name, info);
                 }

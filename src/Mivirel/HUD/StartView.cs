@@ -105,7 +105,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(800, -468);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(800, 468);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameStartBack, modelInfo);
             }
 

@@ -168,7 +168,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(128, -64);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(128, 64);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameStarterCount3, modelInfo);
             }
 
@@ -185,7 +185,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(128, -64);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(128, 64);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameStarterCount2, modelInfo);
             }
 
@@ -203,7 +203,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(128, -64);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(128, 64);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameStarterCount1, modelInfo);
             }
 
@@ -220,7 +220,7 @@ namespace Mivirel.HUD
                 modelInfo.SprParam.Rect[0].UVWH = new Vector2(128, -64);
                 modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0, 0);
                 modelInfo.SprParam.Rect[0].PosWH = new Vector2(128, 64);
-                modelInfo.SprParam.Rect[0].Deapth = 0;
+                modelInfo.SprParam.Rect[0].Depth = 0;
                 renderer.AddModelEntryToLoadByInfo(modelNameStarterCount0, modelInfo);
             }
 

@@ -209,7 +209,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(360.0f, -64.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(0.0f, 0.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(360.0f, 64.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNameStomachViewBack, info);
             }
@@ -229,7 +229,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(50.0f, -50.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(0.0f, 0.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(50.0f, 50.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNameStomachKitty4, info);
             }
@@ -249,7 +249,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(50.0f, -50.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(0.0f, 0.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(50.0f, 50.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNameStomachKitty3, info);
             }
@@ -269,7 +269,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(50.0f, -50.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(0.0f, 0.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(50.0f, 50.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNameStomachKitty2, info);
             }
@@ -289,7 +289,7 @@ namespace Mivirel.HUD
                 info.SprParam.Rect[0].UVWH = new Vector2(50.0f, -50.0f);
                 info.SprParam.Rect[0].Pos0 = new Vector2(0.0f, 0.0f);
                 info.SprParam.Rect[0].PosWH = new Vector2(50.0f, 50.0f);
-                info.SprParam.Rect[0].Deapth = 0.0f;
+                info.SprParam.Rect[0].Depth = 0.0f;
 
                 renderer.AddModelEntryToLoadByInfo(modelNameStomachKitty1, info);
             }

@@ -70,7 +70,7 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Rect[0].UVWH = new Vector2((float)960, (float)-544);
 			modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0f, 0f);
 			modelInfo.SprParam.Rect[0].PosWH = new Vector2((float)960, (float)544);
-			modelInfo.SprParam.Rect[0].Deapth = 0f;
+			modelInfo.SprParam.Rect[0].Depth = 0f;
 			
 			renderer.AddModelEntryToLoadByInfo(modelNameTitleBack, modelInfo);
 		}

@@ -111,7 +111,7 @@ namespace Mivirel.HUD
         modelinfo.SprParam.Rect[0].UVWH      = new Sce.PlayStation.Core.Vector2(142, -172);
         modelinfo.SprParam.Rect[0].Pos0      = new Sce.PlayStation.Core.Vector2(0, 0);
         modelinfo.SprParam.Rect[0].PosWH     = new Sce.PlayStation.Core.Vector2(142, 172);
-        modelinfo.SprParam.Rect[0].Deapth    = 0.0f;
+        modelinfo.SprParam.Rect[0].Depth     = 0.0f;
         renderer.AddModelEntryToLoadByInfo(modelinfo.SprParam.Name, modelinfo);
       }
       return;

@@ -126,7 +126,7 @@ namespace Mivirel.Scene
             // These are device pixel coordinates of the letterboxed area inside the render target.
             rect.Pos0 = new Vector2(x, y); // レンダーターゲットの領域なので、ビューポートはここでは関係ない
             rect.PosWH = new Vector2(renderDstW, renderDstH);
-            rect.Deapth = 0f;                                // ビューポートで反映済みなので、ブレンド用デフォルト値固定
+            rect.Depth = 0f;                                // ビューポートで反映済みなので、ブレンド用デフォルト値固定
             info.SprParam.Rect.Add(rect);
             Rndr.Ref.AddModelEntryToLoadByInfo(GameData.ModelNameMainBuffImage, info);
         }
@@ -175,7 +175,7 @@ namespace Mivirel.Scene
             Rat.RequestGroup stamp = new Rat.RequestGroup();
             stamp.ShaderName = ShaderName.SimpleColor;
             stamp.RenderTargetName = "";
-            stamp.EnableDeapthTest = false;
+            stamp.EnableDepthTest = false;
             stamp.BlendMode = Rat.BlendMode.None;
 
             gameData.MainBuffImage.AddModelRequest(stamp);
@@ -195,7 +195,7 @@ namespace Mivirel.Scene
             Rat.RequestGroup hud = new Rat.RequestGroup();
             hud.ShaderName = ShaderName.SimpleColor;
             hud.RenderTargetName = FrameBuffName.MainBuff; //描画先MainBuff
-            hud.EnableDeapthTest = false;                 // HUD 関係はデフォルトでは深さ適応しない
+            hud.EnableDepthTest = false;                 // HUD 関係はデフォルトでは深さ適応しない
 // メインバッファ外やノーズ分は除外する
             hud.ViewportRatio.PosX   = 0;
             // The viewport covers the fraction MainRenderResolutionRatio of the buffer, anchored

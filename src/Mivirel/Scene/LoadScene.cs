@@ -141,11 +141,11 @@ namespace Mivirel.Scene
 			RequestGroup Render1 = new RequestGroup();
 			Render1.ShaderName = ShaderName.Simple;
 			Render1.RenderTargetName = FrameBuffName.MainBuff;
-			Render1.EnableDeapthTest = false;
-			Render1.WriteDeapth = false;
+			Render1.EnableDepthTest = false;
+			Render1.WriteDepth = false;
 			Render1.ClearColorBeforeDraw = true;
 			Render1.ClearColor = new Vector4(0.98f,0.98f,0.98f,1);
-			Render1.ClearDeapthBeforeDraw = true;
+			Render1.ClearDepthBeforeDraw = true;
 			Render1.ViewportRatio.PosX = 0;
 			// With ratio 1 the viewport fills the whole buffer; Y is measured so a smaller ratio
 			// keeps the top-left corner.

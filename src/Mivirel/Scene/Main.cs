@@ -288,11 +288,11 @@ namespace Mivirel.Scene
 			RequestGroup requestGroup = new RequestGroup();
 			requestGroup.ShaderName = ShaderName.Simple;
 			requestGroup.RenderTargetName = FrameBuffName.MainBuff;
-			requestGroup.EnableDeapthTest = false;
-			requestGroup.WriteDeapth = false;
+			requestGroup.EnableDepthTest = false;
+			requestGroup.WriteDepth = false;
 			requestGroup.ClearColorBeforeDraw = true;
 			requestGroup.ClearColor = new Vector4(0.95f, 0.95f, 0.95f, 1f);
-			requestGroup.ClearDeapthBeforeDraw = true;
+			requestGroup.ClearDepthBeforeDraw = true;
 			requestGroup.ViewportRatio.PosX = 0f;
 			// The viewport is anchored so that the scaled image keeps the same corner whatever the
 			// ratio; all four groups must use the same values.
@@ -313,8 +313,8 @@ namespace Mivirel.Scene
 			requestGroup = new RequestGroup();
 			requestGroup.ShaderName = ShaderName.Simple;
 			requestGroup.RenderTargetName = FrameBuffName.MainBuff;
-			requestGroup.EnableDeapthTest = true;
-			requestGroup.WriteDeapth = true;
+			requestGroup.EnableDepthTest = true;
+			requestGroup.WriteDepth = true;
 			requestGroup.ViewportRatio.PosX = 0f;
 			requestGroup.ViewportRatio.PosY = 1f - gameData.MainRenderResolutionRatio;
 			requestGroup.ViewportRatio.Width = gameData.MainRenderResolutionRatio;
@@ -327,8 +327,8 @@ namespace Mivirel.Scene
 			requestGroup = new RequestGroup();
 			requestGroup.ShaderName = ShaderName.SimpleColor;
 			requestGroup.RenderTargetName = FrameBuffName.MainBuff;
-			requestGroup.EnableDeapthTest = true;
-			requestGroup.WriteDeapth = true;
+			requestGroup.EnableDepthTest = true;
+			requestGroup.WriteDepth = true;
 			requestGroup.BlendMode = BlendMode.Alpha;
 			requestGroup.ViewportRatio.PosX = 0f;
 			requestGroup.ViewportRatio.PosY = 1f - gameData.MainRenderResolutionRatio;
@@ -345,8 +345,8 @@ namespace Mivirel.Scene
 			requestGroup = new RequestGroup();
 			requestGroup.ShaderName = ShaderName.SimpleColor;
 			requestGroup.RenderTargetName = FrameBuffName.MainBuff;
-			requestGroup.EnableDeapthTest = false;
-			requestGroup.WriteDeapth = false;
+			requestGroup.EnableDepthTest = false;
+			requestGroup.WriteDepth = false;
 			// Effects use additive blending without depth so they brighten whatever is beneath
 			// them.
 			requestGroup.BlendMode = BlendMode.Add;

@@ -15,7 +15,7 @@ namespace Rat.Gra
         public int         Height;
         public RenderTarget Target;
         public FrameBuffer Buffer;
-        public DepthBuffer Deapth;
+        public DepthBuffer Depth;
 
         /// <summary>
         /// Target is not disposed here. Its color texture belongs to the renderer's texture table,
@@ -29,10 +29,10 @@ namespace Rat.Gra
                 Buffer = null;
             }
 
-            if(Deapth != null)
+            if(Depth != null)
             {
-                Deapth.Dispose();
-                Deapth = null;
+                Depth.Dispose();
+                Depth = null;
             }
         }
     }

@@ -18,7 +18,7 @@ namespace Rat.Gra
 	}
 	public class SpriteRect
 	{
-		public float Deapth = 0.0f;
+		public float Depth = 0.0f;
 		public Vector2 UVTopLeft = new Vector2 (); // in dot
 		public Vector2 UVWH = new Vector2 (); // in dot
 		public Vector2 Pos0 = new Vector2 ();
@@ -274,7 +274,7 @@ namespace Rat.Gra
 				float t = param.Rect [i].Pos0.Y + param.Rect [i].PosWH.Y;
 				float b = param.Rect [i].Pos0.Y;
 				// depth
-				float df = param.Rect[i].Deapth;
+				float df = param.Rect[i].Depth;
 				pos.Add (l);
 				pos.Add (t);
 				pos.Add (df);

@@ -163,33 +163,33 @@ namespace Rat.Metaseq
         /// Only Material and Object chunks are parsed, and every other token is skipped one at a
         /// time.
         /// </summary>
-        public static Document LoadFromMqoFile(string finePath)
+        public static Document LoadFromMqoFile(string filePath)
         {
             Document doc = new Document();
             string text;
-            using (StreamReader sr = new StreamReader(finePath, Encoding.GetEncoding("us-ascii")))
+            using (StreamReader sr = new StreamReader(filePath, Encoding.GetEncoding("us-ascii")))
             {
                 text = sr.ReadToEnd();
             }
-            var splitedText = separateMqoDoc(text);
+            var splitText = separateMqoDoc(text);
             // The index is advanced only inside the switch cases and the read methods, so each
             // branch must move it forward at least once or the loop never ends.
-            for (int index = 0; index < splitedText.Count;)
+            for (int index = 0; index < splitText.Count;)
             {
-                switch (splitedText[index])
+                switch (splitText[index])
                 {
                     case "":
                         ++index;
                         break;
                     case "Material":
                         doc.readMaterials(
-                            splitedText,
+                            splitText,
                             ref index
                         );
                         break;
                     case "Object":
                         doc.readObject(
-                            splitedText,
+                            splitText,
                             ref index
                         );
                         break;
@@ -520,28 +520,28 @@ namespace Rat.Metaseq
     /// </summary>
     public class MqoStock
     {
-        public static Dictionary<string, Document> Strage = new
+        public static Dictionary<string, Document> Storage = new
             Dictionary<string, Document>();
 
         public static Document Get(string filePath)
         {
-            if (Strage.ContainsKey(filePath))
+            if (Storage.ContainsKey(filePath))
             {
-                return Strage[filePath];
+                return Storage[filePath];
             }    
             else
             {
                 Document result = Document.LoadFromMqoFile(filePath);
                 // A file that fails to load throws before this line, so nothing is cached for that
                 // path.
-                Strage.Add(filePath, result);
+                Storage.Add(filePath, result);
                 return result;
             }
         }
 
         public static void Clear()
         {
-            Strage.Clear();
+            Storage.Clear();
         }
     }
 
