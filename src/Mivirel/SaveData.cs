@@ -65,8 +65,8 @@ namespace Mivirel
         else
         {
           // FileMode.Create truncates any existing file, so only the new digits remain.
-          string sizStr = BestScore.ToString();
-          byte[] tmpData = System.Text.Encoding.Unicode.GetBytes(sizStr);
+          string scoreStr = BestScore.ToString();
+          byte[] tmpData = System.Text.Encoding.Unicode.GetBytes(scoreStr);
           fs.SetLength(tmpData.Length);
           fs.Write(tmpData, 0, tmpData.Length);
           fs.Close();

@@ -47,19 +47,19 @@ namespace Mivirel
         {
             //若干小さめに動かさせることでスムーズに
             float topChangeRatio = 1.0f;
-            float topTempo = Top + topChange - topLimit;
-            if (topTempo > 0)
+            float topOvershoot = Top + topChange - topLimit;
+            if (topOvershoot > 0)
             {
                 // This ratio scales only the overshoot, not the allowed part of the move, so the
                 // hard clamp below is what actually holds the limit.
-                topChangeRatio = Math.Abs(topTempo / topChange);
+                topChangeRatio = Math.Abs(topOvershoot / topChange);
             }
 
             float bottomChangeRatio = 1.0f;
-            float bottomTempo = bottomLimit - (Bottom + bottomChange);
-            if (bottomTempo > 0)
+            float bottomOvershoot = bottomLimit - (Bottom + bottomChange);
+            if (bottomOvershoot > 0)
             {
-                bottomChangeRatio = Math.Abs(bottomTempo / bottomChange);
+                bottomChangeRatio = Math.Abs(bottomOvershoot / bottomChange);
             }
 
             this.Top += topChange * topChangeRatio;

@@ -16,7 +16,7 @@ namespace Mivirel.HUD
     /// </summary>
     private static string modelNameBootStrider = "BootStrider_";
     private Image backGround;
-    private Image striderShapde;
+    private Image striderShape;
     public    bool FadeOut = false;
     private   int  striderCount = 0;
 
@@ -46,19 +46,19 @@ namespace Mivirel.HUD
       backGround.Mount = this;
       SubItem.Add(backGround);
 
-      striderShapde = new Image(screen);
+      striderShape = new Image(screen);
       // Starts on frame 0 so a model exists before the first update runs.
-      striderShapde.ModelName = modelNameBootStrider + "0";
+      striderShape.ModelName = modelNameBootStrider + "0";
       // Z of 0.1 places the runner in front of the background at Z 0.
-      striderShapde.Pos    = new Sce.PlayStation.Core.Vector3(0,0, 0.1f);
-      striderShapde.Size   = new Sce.PlayStation.Core.Vector3(960, 544, 1);
-      striderShapde.Center = new Sce.PlayStation.Core.Vector3(480, 272, 1);
-      striderShapde.AlignH = AlignH.Left;
-      striderShapde.AlignV = AlignV.Top;
-      striderShapde.Scale = new Sce.PlayStation.Core.Vector3(1, 1, 0.1f);
-      striderShapde.Color = new Sce.PlayStation.Core.Vector4(1, 1, 1, 1);
-      striderShapde.Mount = this;
-      SubItem.Add(striderShapde);
+      striderShape.Pos    = new Sce.PlayStation.Core.Vector3(0,0, 0.1f);
+      striderShape.Size   = new Sce.PlayStation.Core.Vector3(960, 544, 1);
+      striderShape.Center = new Sce.PlayStation.Core.Vector3(480, 272, 1);
+      striderShape.AlignH = AlignH.Left;
+      striderShape.AlignV = AlignV.Top;
+      striderShape.Scale = new Sce.PlayStation.Core.Vector3(1, 1, 0.1f);
+      striderShape.Color = new Sce.PlayStation.Core.Vector4(1, 1, 1, 1);
+      striderShape.Mount = this;
+      SubItem.Add(striderShape);
     }
 
     //======================================================================
@@ -66,7 +66,7 @@ namespace Mivirel.HUD
     {
       // The frame advances only through ProcStrider; this line just applies the current index each
       // update.
-      striderShapde.ModelName = modelNameBootStrider + striderCount.ToString();
+      striderShape.ModelName = modelNameBootStrider + striderCount.ToString();
     }
     //----------------------------------------------------------------------
     public void ProcStrider()

@@ -21,10 +21,10 @@ namespace Mivirel.HUD
         /// </summary>
         float spawn = 0.0f;
         float swing = 0.0f;
-        bool selectiongReturn = false;
+        bool selectingReturn = false;
 
         static string modelNamePauseResume = "PauseResume";
-        static string modelNamePauseReturn = "PauseRetuen";
+        static string modelNamePauseReturn = "PauseReturn";
         static string modelNamePauseKitty = "PauseKitty";
 
         public PauseMenu(Rat.Screen screen)
@@ -100,8 +100,8 @@ namespace Mivirel.HUD
         /// </summary>
         public void SetSelection(bool selectReturn)
         {
-            if (selectiongReturn != selectReturn) swing = 0.0f;
-            selectiongReturn = selectReturn;
+            if (selectingReturn != selectReturn) swing = 0.0f;
+            selectingReturn = selectReturn;
         }
 
         protected override void updateImpl()
@@ -129,7 +129,7 @@ namespace Mivirel.HUD
             swing++;
             if (swing > 120.0f) swing = 0.0f;
 
-            if (selectiongReturn)
+            if (selectingReturn)
             {
                 // Unselected item shown at 80% size and half alpha; the selected one at full size
                 // and alpha.

@@ -64,7 +64,7 @@ namespace Mivirel.Scene
     public class Result : MainRun
     {
         protected ResultData resultData;
-        private bool stampATime = false;
+        private bool stampPlayed = false;
 
         #region Constr/Destr
         #endregion
@@ -232,11 +232,11 @@ namespace Mivirel.Scene
             if (resultData.arrangementCount > 90 - 9.5f && resultData.arrangementCount < 90 - 8.5f) {
                 Snd.Ref.PlaySound(Main.SoundNameResult);
             }
-            // This has no upper bound, so the stampATime flag is what keeps the sound to a single
+            // This has no upper bound, so the stampPlayed flag is what keeps the sound to a single
             // play.
-            if (resultData.arrangementCount > 150 - 30f && !stampATime) {
+            if (resultData.arrangementCount > 150 - 30f && !stampPlayed) {
                 Snd.Ref.PlaySound(Main.SoundNameStamp);
-                stampATime = true;
+                stampPlayed = true;
             }
             
             resultData.ResultTitleView.Update();

@@ -476,13 +476,13 @@ namespace Rat.Gra
 			// Normals of every triangle corner sharing the exact same position are averaged, which
 			// smooths the seams. Equal positions only merge when the floats match bit for bit, and
 			// the average is not renormalised.
-			foreach (Vector3 voxel in normMap.Keys) {
+			foreach (Vector3 corner in normMap.Keys) {
 				Vector3 sumN = new Vector3 ();
-				foreach (Tuple<Vector3, int> tpl in normMap[voxel]) {
+				foreach (Tuple<Vector3, int> tpl in normMap[corner]) {
 					sumN += tpl.Item1;
 				}
-				sumN /= (float)normMap [voxel].Count;
-				foreach (Tuple<Vector3, int> tpl in normMap[voxel]) {
+				sumN /= (float)normMap [corner].Count;
+				foreach (Tuple<Vector3, int> tpl in normMap[corner]) {
 					nol [tpl.Item2] = sumN.X;
 					nol [tpl.Item2+1] = sumN.Y;
 					nol [tpl.Item2+2] = sumN.Z;

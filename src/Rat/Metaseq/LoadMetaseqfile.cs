@@ -211,77 +211,77 @@ namespace Rat.Metaseq
         private static List<string> separateMqoDoc(string src)
         {
             List<string> result = new List<string>();
-            int readLineNumber = 0;
+            int readIndex = 0;
 
             string buf = "";
-            bool wStrage = false;
-            while (readLineNumber < src.Length)
+            bool inQuote = false;
+            while (readIndex < src.Length)
             {
-                bool brkNum = false;
+                bool tokenEnds = false;
                 // Inside a quote every character is copied unchanged until the closing quote,
                 // which ends the token together with its quotes.
-                if (wStrage)
+                if (inQuote)
                 {
-                    buf += src[readLineNumber].ToString();
-                    if (src[readLineNumber] == '"')
+                    buf += src[readIndex].ToString();
+                    if (src[readIndex] == '"')
                     {
-                        wStrage = false;
-                        brkNum = true;
+                        inQuote = false;
+                        tokenEnds = true;
                     }
                 }
                 else
                 {
                     if (
-                        (src[readLineNumber] == ' ') ||
-                        (src[readLineNumber] == '\n') ||
-                        (src[readLineNumber] == '\r') ||
-                        (src[readLineNumber] == '\t')
+                        (src[readIndex] == ' ') ||
+                        (src[readIndex] == '\n') ||
+                        (src[readIndex] == '\r') ||
+                        (src[readIndex] == '\t')
                     )
                     {
-                        brkNum = true;
+                        tokenEnds = true;
                     }
                     else
                     {
-                        buf += src[readLineNumber].ToString();
+                        buf += src[readIndex].ToString();
                         if (
-                            (src[readLineNumber] == '(') ||
-                            (src[readLineNumber] == ')') ||
-                            (src[readLineNumber] == '}') ||
-                            (src[readLineNumber] == '{')
+                            (src[readIndex] == '(') ||
+                            (src[readIndex] == ')') ||
+                            (src[readIndex] == '}') ||
+                            (src[readIndex] == '{')
                         )
                         {
-                            brkNum = true;
+                            tokenEnds = true;
                         }
-                        if ((readLineNumber + 1) < src.Length)
+                        if ((readIndex + 1) < src.Length)
                         {
                             if (
-                                (src[readLineNumber + 1] == '(') ||
-                                (src[readLineNumber + 1] == ')') ||
-                                (src[readLineNumber + 1] == '}') ||
-                                (src[readLineNumber + 1] == '{') ||
-                                (src[readLineNumber + 1] == '"')
+                                (src[readIndex + 1] == '(') ||
+                                (src[readIndex + 1] == ')') ||
+                                (src[readIndex + 1] == '}') ||
+                                (src[readIndex + 1] == '{') ||
+                                (src[readIndex + 1] == '"')
                             )
                             {
-                                brkNum = true;
+                                tokenEnds = true;
                             }
                         }
-                        if (src[readLineNumber] == '"')
+                        if (src[readIndex] == '"')
                         {
-                            wStrage = true;
+                            inQuote = true;
                         }
                     }
                 }
 
                 // Several separators in a row produce no empty tokens, because an empty buffer is
                 // never added.
-                if (brkNum && (buf.Length > 0))
+                if (tokenEnds && (buf.Length > 0))
                 {
                     result.Add(buf);
                     buf = "";
-                    brkNum = false;
+                    tokenEnds = false;
                 }
 
-                readLineNumber++;
+                readIndex++;
             }
             // Text left in the buffer at the end of the input is not added to the result.
             return result;
