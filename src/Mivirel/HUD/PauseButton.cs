@@ -71,7 +71,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNamePauseButton;
                 info.SprParam.TexName = "Image/Sanma.png";
                 info.SprParam.TexPath = "Image/Sanma.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
                 

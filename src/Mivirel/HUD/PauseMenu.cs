@@ -197,7 +197,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNamePauseResume;
                 info.SprParam.TexName = "Image/Sanma.png";
                 info.SprParam.TexPath = "Image/Sanma.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
                 
@@ -219,7 +219,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNamePauseReturn;
                 info.SprParam.TexName = "Image/Sanma.png";
                 info.SprParam.TexPath = "Image/Sanma.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 
@@ -239,7 +239,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNamePauseKitty;
                 info.SprParam.TexName = "Image/Sanma.png";
                 info.SprParam.TexPath = "Image/Sanma.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 

@@ -199,7 +199,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNameStomachViewBack;
                 info.SprParam.TexName = "Image/ScoreView.png";
                 info.SprParam.TexPath = "Image/ScoreView.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 
@@ -221,7 +221,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNameStomachKitty4;
                 info.SprParam.TexName = "Image/ScoreView.png";
                 info.SprParam.TexPath = "Image/ScoreView.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 
@@ -241,7 +241,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNameStomachKitty3;
                 info.SprParam.TexName = "Image/ScoreView.png";
                 info.SprParam.TexPath = "Image/ScoreView.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 
@@ -261,7 +261,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNameStomachKitty2;
                 info.SprParam.TexName = "Image/ScoreView.png";
                 info.SprParam.TexPath = "Image/ScoreView.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 
@@ -281,7 +281,7 @@ namespace Mivirel.HUD
                 info.SprParam.Name = modelNameStomachKitty1;
                 info.SprParam.TexName = "Image/ScoreView.png";
                 info.SprParam.TexPath = "Image/ScoreView.png";
-                info.SprParam.UVSize = (float)512.0f;
+                info.SprParam.UVSize = 512.0f;
 
                 info.SprParam.Rect.Add(new Rat.Gra.SpriteRect());
 

@@ -61,15 +61,15 @@ namespace Mivirel.HUD
 			modelInfo.SprParam.Name = modelNameTitleBack;
 			modelInfo.SprParam.TexName = "Image/TitleView.png";
 			modelInfo.SprParam.TexPath = "Image/TitleView.png";
-			modelInfo.SprParam.UVSize = (float)1024;
+			modelInfo.SprParam.UVSize = 1024;
 			
 			modelInfo.SprParam.Rect.Add(new SpriteRect());
 			// The V axis is flipped: it starts at 544 with height -544 so the texture is not drawn
 			// upside down.
-			modelInfo.SprParam.Rect[0].UVTopLeft = new Vector2(0f, (float)544);
-			modelInfo.SprParam.Rect[0].UVWH = new Vector2((float)960, (float)-544);
+			modelInfo.SprParam.Rect[0].UVTopLeft = new Vector2(0f, 544);
+			modelInfo.SprParam.Rect[0].UVWH = new Vector2(960, -544);
 			modelInfo.SprParam.Rect[0].Pos0 = new Vector2(0f, 0f);
-			modelInfo.SprParam.Rect[0].PosWH = new Vector2((float)960, (float)544);
+			modelInfo.SprParam.Rect[0].PosWH = new Vector2(960, 544);
 			modelInfo.SprParam.Rect[0].Depth = 0f;
 			
 			renderer.AddModelEntryToLoadByInfo(modelNameTitleBack, modelInfo);

@@ -94,7 +94,7 @@ namespace Mivirel.Scene
             float ratioRender = (float)gameData.MainScreen.ScreenW / (float)gameData.MainScreen.ScreenH;
             if (ratioDevice > ratioRender)
             {
-                renderDstW = Rndr.Screen.ScreenW * (float)ratioRender / (float)ratioDevice;
+                renderDstW = Rndr.Screen.ScreenW * ratioRender / ratioDevice;
                 renderDstH = Rndr.Screen.ScreenH;
                 x = (Rndr.Screen.ScreenW - renderDstW) * 0.5f;
                 y = 0;
@@ -102,7 +102,7 @@ namespace Mivirel.Scene
             else
             {
                 renderDstW = (Rndr.Screen.ScreenW);
-                renderDstH = (Rndr.Screen.ScreenH) * (float)ratioDevice / (float)ratioRender;
+                renderDstH = (Rndr.Screen.ScreenH) * ratioDevice / ratioRender;
                 x = 0;
                 y = (Rndr.Screen.ScreenH - renderDstH) * 0.5f;
             }
@@ -226,9 +226,9 @@ namespace Mivirel.Scene
         {
             // This is the inverse of mainBuffToDeviceScreen. Touches on the letterbox bars give
             // values outside 0..ScreenW or 0..ScreenH, and nothing clamps them.
-            float ratioX = (srcX - gameData.MainBuffXOnDevice) / (float)gameData.MainBuffWOnDevice;
+            float ratioX = (srcX - gameData.MainBuffXOnDevice) / gameData.MainBuffWOnDevice;
             dstX = gameData.MainScreen.ScreenW * ratioX;
-            float ratioY = (srcY - gameData.MainBuffYOnDevice) / (float)gameData.MainBuffHOnDevice;
+            float ratioY = (srcY - gameData.MainBuffYOnDevice) / gameData.MainBuffHOnDevice;
             dstY = gameData.MainScreen.ScreenH * ratioY;
         }
 
@@ -240,8 +240,8 @@ namespace Mivirel.Scene
                 // The touch coordinates are offset by 0.5 so they run from 0 to 1 before being
                 // scaled to device pixels. For example, a value of 0 maps to half the screen
                 // width.
-                float        touchX = (float)(Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
-                float        touchY = (float)(Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
+                float        touchX = (Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
+                float        touchY = (Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
                 float        x, y;
                 deviceScreenToMainBuff(out x, out y, touchX, touchY);
                 return  (int)x;
@@ -259,8 +259,8 @@ namespace Mivirel.Scene
         {
             if (Inpt.Touch.LastData.Status == TouchStatus.Down)
             {
-                float        touchX = (float)(Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
-                float        touchY = (float)(Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
+                float        touchX = (Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
+                float        touchY = (Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
                 float        x, y;
                 deviceScreenToMainBuff(out x, out y, touchX, touchY);
                 return  (int)y;
@@ -276,8 +276,8 @@ namespace Mivirel.Scene
         {
             if (Inpt.Touch.LastData.Status == TouchStatus.Up)
             {
-                float        touchX = (float)(Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
-                float        touchY = (float)(Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
+                float        touchX = (Inpt.Touch.LastData.X + 0.5f) * Rndr.Screen.ScreenW;
+                float        touchY = (Inpt.Touch.LastData.Y + 0.5f) * Rndr.Screen.ScreenH;
                 deviceScreenToMainBuff(out dstX, out dstY, touchX, touchY);
                 return true;
             }

@@ -535,9 +535,9 @@ namespace Mivirel.Scene
 					0f
 					);
 				effect.Color = new Vector4(
-					(float)((Rnd.Next(4) + 1) / 4f),
-					(float)((Rnd.Next(4) + 1) / 4f),
-					(float)((Rnd.Next(4) + 1) / 4f),
+					(Rnd.Next(4) + 1) / 4f,
+					(Rnd.Next(4) + 1) / 4f,
+					(Rnd.Next(4) + 1) / 4f,
 					1f
 					);
 				mainData.Effects.Add(effect);

@@ -403,20 +403,18 @@ namespace Mivirel.Scene
 
 
             // ゲージの表示位置
-            Vector3 answer = new Vector3();
             // The gauge point 30 right and 220 above the runner goes from world to clip space,
             // then to screen pixels.
             Vector3 p = mainData.Strider.Pos + new Vector3(30, 220, 0);
             Vector3 p1 = mainData.MainCamera.GetViewProjectionMatrix().TransformPoint(p);
-            Vector3 p2 = gameData.MainScreen.ScreenProjectMatrixInv.TransformPoint(p1);
+            Vector3 answer = gameData.MainScreen.ScreenProjectMatrixInv.TransformPoint(p1);
 
-            answer = p2;
             // Near the right or top edge the gauge is snapped inside, e.g. past ScreenW-50 it is
             // set to ScreenW-20.
             if (answer.X > gameData.MainScreen.ScreenW - 50) answer.X = gameData.MainScreen.ScreenW - 20;
             if (answer.Y < 50) answer.Y = 20;
-            mainData.DashView.Pos.X = (float)(answer.X);
-            mainData.DashView.Pos.Y = (float)(answer.Y);
+            mainData.DashView.Pos.X = answer.X;
+            mainData.DashView.Pos.Y = answer.Y;
 
             // While dashing, the gauge ratio is DashTime over MaxDashCount; once it reaches zero
             // the speed is set to SpeedOnDashEnds.

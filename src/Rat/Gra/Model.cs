@@ -515,9 +515,9 @@ namespace Rat.Gra
 			float scale,
 			float xRev
 		){
-			pos.Add( (mobj.Vertices[ (int)face.VIndex[vIndexIndex] ].X*scale*xRev)*1.0f );
-			pos.Add( mobj.Vertices[ (int)face.VIndex[vIndexIndex] ].Y*scale );
-			pos.Add( (mobj.Vertices[ (int)face.VIndex[vIndexIndex] ].Z*scale)*1.0f );
+			pos.Add( (mobj.Vertices[ face.VIndex[vIndexIndex] ].X*scale*xRev)*1.0f );
+			pos.Add( mobj.Vertices[ face.VIndex[vIndexIndex] ].Y*scale );
+			pos.Add( (mobj.Vertices[ face.VIndex[vIndexIndex] ].Z*scale)*1.0f );
 			MaxPos.X = Math.Max(MaxPos.X, pos[pos.Count-3]);
 			MaxPos.Y = Math.Max(MaxPos.Y, pos[pos.Count-2]);
 			MaxPos.Z = Math.Max(MaxPos.Z, pos[pos.Count-1]);
